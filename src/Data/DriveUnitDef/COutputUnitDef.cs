@@ -1,0 +1,143 @@
+using System;
+using System.Data;
+using System.Linq;
+using MAWorks.Function;
+using MAWorks.Function.Define;
+using MAWorks.Function.Common;
+
+namespace MAWorks.Data {
+	/// <summary>
+	/// 出力ユニットの各ユニット定義クラス
+	/// </summary>
+	public class COutputUnitDef : CUnitDefBase {
+		/// <summary>ユニットの高さ(mm)の最小値</summary>
+		public static readonly decimal UnitRowHeight_Min = 60;
+
+		#region フィールド
+		/// <summary>表示名称（HIGH状態）</summary>
+		private String _HiStatusName;
+		/// <summary>表示名称（LOW状態）</summary>
+		private String _LoStatusName;
+		/// <summary>ダイレクトIO連動の有無</summary>
+		public Boolean IsUseDirectIOLink;
+		/// <summary>表示名称（HIGH状態）</summary>
+		public String HiStatusName {
+			get {
+				return this._HiStatusName;
+			}
+			set {
+				if(value == null) {
+					// Null禁止
+					value = "";
+				}
+				this._HiStatusName = value;
+            }
+		}
+		/// <summary>表示名称（LOW状態）</summary>
+		public String LoStatusName {
+			get {
+
+				return this._LoStatusName;
+			}
+			set {
+				if(value == null) {
+					// Null禁止
+					value = "";
+				}
+				this._LoStatusName = value;
+            }
+		}
+		#endregion
+
+		#region コンストラクタ
+		/// <summary>
+		/// コンストラクタ
+		/// </summary>
+		public COutputUnitDef()
+		{
+			// 基本情報
+			this.UnitType = UnitTypes.OutputUnit;
+			this.UnitRowHeight	= 60;
+			// 各項目
+			this.IsUseDirectIOLink = false;
+			this.HiStatusName = "";
+			this.LoStatusName = "";
+		}
+		#endregion
+
+		/// <summary>
+		/// デフォルト値の設定
+		/// </summary>
+		public void SetDefaultData()
+		{
+			try {
+				CData _Data = CData.GetInstance();
+				if (_Data.ProjectData == null) {
+					return;
+				}
+				DataTable dataTable = CFunctionManager.GetInstance().QueryMasterData(MasterQueryId.OutputUnitDefault, null);
+				if (dataTable == null || dataTable.Rows.Count <= 0) {
+					CMAException.ThrowMAException(MAWErrorCode.NG);
+				}
+				DataRow dataRow = dataTable.Rows[0];
+
+				this.HiStatusName			= (String)dataRow["HiName"];
+				this.LoStatusName			= (String)dataRow["LoName"];
+				this.IsUseDirectIOLink		= (Boolean)dataRow["IsDirectIO"];
+				this.UnitRowHeight			= (decimal)dataRow["Height"];
+			}
+			catch (Exception ex) {
+				CMAException.ThrowException(ex);
+			}
+		}
+		#region オーバーライドメソッド
+		protected override CUnitDefBase CreateNewObject()
+		{
+			return new COutputUnitDef();
+		}
+
+		/// <summary>
+		/// ユニット情報のコピー
+		/// </summary>
+		/// <param name="in_UnitDef">コピー元</param>
+		public override void CopyUnitDefInfo(CUnitDefBase in_UnitDef)
+		{
+			try {
+				// 型変換に失敗した場合はパラメータエラー
+				COutputUnitDef destUnitDef;
+				if((destUnitDef = in_UnitDef as COutputUnitDef) == null) {
+					CMAException.ThrowMAException(MAWErrorCode.PARAM_ERR);
+				}
+
+				base.CopyUnitDefInfo(destUnitDef);
+				this.HiStatusName = destUnitDef.HiStatusName;
+				this.LoStatusName = destUnitDef.LoStatusName;
+				this.IsUseDirectIOLink = destUnitDef.IsUseDirectIOLink;
+			}
+			catch (Exception ex) {
+				CMAException.ThrowException(ex);
+			}
+		}
+		#endregion
+
+		#region ドラッグ&ドロップ用（他のデータに必要であれば移行）
+		/// <summary>
+		/// デフォルトの駆動データを作成する（D&D用データ作成）
+		/// </summary>
+		/// <returns>デフォルト駆動データ</returns>
+		override public CDriveDataBase GetDefaultDriveData()
+		{
+			CDriveDataBase _Ret = null;
+
+			try {
+				_Ret = new CSignalData();
+			}
+			catch (Exception ex) {
+				CMAException.ThrowException(ex);
+			}
+
+			return _Ret;
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace DalveNia.Presentation.InfoArea
+{
+    /// <summary>
+    /// Interaktionslogik für axstsTabContentControl.xaml
+    /// </summary>
+    public partial class AxstsTabContentControl : UserControl
+    {
+        public AxstsTabContentControl()
+        {
+            InitializeComponent();
+        }
+    }
+}
