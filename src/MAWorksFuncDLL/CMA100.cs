@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using MAWorks.Common;
 using MAWorks.Data;
 using MAWorks.Function.Common;
 using MAWorks.Function.Define;
-using MAWorks.Function.Interface;
-using MAWorks.Provider;
 using MAWorks.Resources;
 
 namespace MAWorks.Function.Model

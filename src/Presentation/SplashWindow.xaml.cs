@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Threading;
 
 using MAWorks.Function;
-using MAWorks.Function.Commands;
 using MAWorks.Function.Common;
 using MAWorks.Resources;
 using MAWorks.Data;

@@ -2,8 +2,6 @@ using System;
 using MAWorks.Function.Common;
 using System.Runtime.InteropServices;
 using MAWorks.Data;
-using MAWorks.UICommon;
-using MAWorks.Controller;
 using MAWorks.Function;
 
 namespace MAWorks.Function.Model
@@ -639,7 +637,7 @@ namespace MAWorks.Function.Model
 
 
                                     if (drvData.LinkSrcData != null &&
-                                        drvData.LinkSrcData.UnitType != UnitTypes.NotSelected)
+                                        drvData.LinkSrcData.UnitType != UnitTypes.Unknown)
                                     {
                                         CUnitDefBase SrcUnitDefBase = prjData.ChartDef.GetUnitDef(
                                             drvData.LinkSrcData.UnitType, drvData.LinkSrcData.UnitNo);

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using MAWorks.Data;
 using MAWorks.Function.Common;
-using MAWorks.Function.Unit;
 
 
 namespace MAWorks.Data.Command {

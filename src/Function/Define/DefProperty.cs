@@ -113,6 +113,11 @@ namespace MAWorks.Function.Define
         Checking = 0x200,
 
         /// <summary>
+        /// 接続終了(ネットワークアダプタ情報変更)
+        /// </summary>
+        ConnctedFailChgNtAd = 0x400,
+
+        /// <summary>
         /// プロジェクト読込のみ
         /// </summary>
         ProjectReadOnly = 0x800,

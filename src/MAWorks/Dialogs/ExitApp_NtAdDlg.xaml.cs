@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using MAWorks.Data;
-using MAWorks.Data.Common;
 using MAWorks.Function.Common;
 
 namespace MAWorks.Presentation.MainArea.Dialogs

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace DalveNia.Presentation.InfoArea
+namespace MAWorks.Presentation.InfoArea
 {
     /// <summary>
     /// Interaktionslogik für axstsTabContentControl.xaml

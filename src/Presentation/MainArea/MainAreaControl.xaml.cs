@@ -30,7 +30,7 @@ namespace MAWorks.Presentation.MainArea
         /// <summary>
         /// 手動操作に使用するモニターデータ
         /// </summary>
-        private const GetMonitorIds MNCTL_MONID = GetMonitorIds.ManualOperationByOpePanel;
+        private const GetMonitorIds MNCTL_MONID = GetMonitorIds.AxisStatus | GetMonitorIds.EncoderType;
 
         #endregion
 
@@ -145,7 +145,7 @@ namespace MAWorks.Presentation.MainArea
                     this.uiManualControlTab.Visibility = Visibility.Visible;
 
                     // ステータスがオンラインで、オンラインでないときのオンライン状態(オンラインスキャン)中
-                    if (WorkCommon.CompareStatus(in_oldValue, (int)StatusValue.OnlineScan))
+                    if (WorkCommon.CompareStatus(in_oldValue, (int)StatusValue.Online))
                     {
                         // 表示しているタブに応じて要求開始
                         if (this.uiMainTabControl.SelectedItem == this.uiChartTab)

@@ -7,9 +7,9 @@ using System.Windows.Input;
 using System.Net;
 using System.Net.Sockets;
 
-using DalveNia.Function.Common;
+using MAWorks.Function.Common;
 
-namespace DalveNia.Presentation.PropertySetting
+namespace MAWorks.Presentation.PropertySetting
 {
     /// <summary>
     /// Interaction logic for IPAddressBox.xaml

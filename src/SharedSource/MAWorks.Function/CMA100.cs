@@ -419,7 +419,7 @@ namespace MAWorks.Function.Model
                     int w_Index = 0;
                     foreach (CBindInfo w_BindInfo in w_ProjectData.ChartDef.OutputSignalBindList)
                     {
-                        if ((w_BindInfo.ModuleId.Length > 0) && (w_BindInfo.SignalType != SignalTypes.None))
+                        if ((w_BindInfo.ModuleId.Length > 0) && (w_BindInfo.SignalType != SignalTypes.Unknown))
                         {
                             ushort w_Value = (ushort)w_BindInfo.StationNo;
                             w_Value |= (ushort)((w_BindInfo.SignalNo - 1) << 8);
@@ -433,7 +433,7 @@ namespace MAWorks.Function.Model
                     w_Index = 0;
                     foreach (CBindInfo w_BindInfo in w_ProjectData.ChartDef.InputSignalBindList)
                     {
-                        if ((w_BindInfo.ModuleId.Length > 0) && (w_BindInfo.SignalType != SignalTypes.None))
+                        if ((w_BindInfo.ModuleId.Length > 0) && (w_BindInfo.SignalType != SignalTypes.Unknown))
                         {
                             ushort w_Value = (ushort)w_BindInfo.StationNo;
                             w_Value |= (ushort)((w_BindInfo.SignalNo - 1) << 8);
@@ -478,7 +478,7 @@ namespace MAWorks.Function.Model
                     int i = 0;
                     foreach (CBindInfo w_BindInfo in w_ProjectData.ChartDef.OutputSignalBindList)
                     {
-                        if ((w_BindInfo.ModuleId.Length > 0) && (w_BindInfo.SignalType != SignalTypes.None))
+                        if ((w_BindInfo.ModuleId.Length > 0) && (w_BindInfo.SignalType != SignalTypes.Unknown))
                         {
                             if (w_BindInfo.SignalType != SignalTypes.System)
                             {
@@ -549,7 +549,7 @@ namespace MAWorks.Function.Model
                     int i = 0;
                     foreach (CBindInfo w_BindInfo in w_ProjectData.ChartDef.InputSignalBindList)
                     {
-                        if ((w_BindInfo.ModuleId.Length > 0) && (w_BindInfo.SignalType != SignalTypes.None))
+                        if ((w_BindInfo.ModuleId.Length > 0) && (w_BindInfo.SignalType != SignalTypes.Unknown))
                         {
                             if (w_BindInfo.SignalType != SignalTypes.System)
                             {
@@ -699,7 +699,7 @@ namespace MAWorks.Function.Model
                                     in_Prm.EventAxData[w_Index].TrigSigNo = 0xFFFF;
                                     in_Prm.EventAxData[w_Index].TrigEventNum = 0;
                                     in_Prm.EventAxData[w_Index].DelayTime = 0;
-                                    if ((w_CommandData.LinkSrcData != null) && (w_CommandData.LinkSrcData.UnitType != UnitTypes.None))
+                                    if ((w_CommandData.LinkSrcData != null) && (w_CommandData.LinkSrcData.UnitType != UnitTypes.Unknown))
                                     {
                                         CUnitDefBase w_SrcUnitDef = w_ProjectData.ChartDef.GetUnitDef(w_CommandData.LinkSrcData.UnitType, w_CommandData.LinkSrcData.UnitNo);
                                         if (w_SrcUnitDef != null)

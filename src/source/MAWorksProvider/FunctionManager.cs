@@ -2693,11 +2693,11 @@ namespace MAWorks.Function
                 switch (ret)
                 {
                     // ファイルがNullか無効だった
-                    case MAWErrorCode.SYSTEM_FAIL_MBCPRJ_FILEOPEN:
+                    case MAWErrorCode.ERR_NOTEXPT_DATA:
                         msg = YeResource.GetString( "MESSAGE_NOTEXPT_DATA" );
                         break;
                     // ファイルに書きんだときにエラーになった
-                    case MAWErrorCode.SYSTEM_FAIL_MBCPRJ_FILEWRITE:
+                    case MAWErrorCode.ERR_EXPORT_FAIL:
                         msg = String.Format( YeResource.GetString( "MESSAGE_EXPORT_FAIL" ), in_ExportFile );
                         break;
                     default:

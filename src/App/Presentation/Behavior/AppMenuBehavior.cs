@@ -1,8 +1,8 @@
-namespace DalveNia.Presentation
+namespace MAWorks.Presentation
 {
     using System.Windows;
 
-    using Microsoft.Windows.Controls.Ribbon;
+    using System.Windows.Controls.Ribbon;
 
     public class AppMenuBehavior
     {

@@ -1,4 +1,4 @@
-namespace DalveNia.Presentation
+namespace MAWorks.Presentation
 {
     using System.Windows;
 

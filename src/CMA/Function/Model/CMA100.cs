@@ -248,11 +248,11 @@ namespace MAWorks.Function.Model
                                     XElement xMove = new XElement("Movement", chartData2.Movement);
                                     xDatasChild.Add(xMove);
 
-                                    XElement xAccTime = new XElement("AccTime", chartData2.AccelerationTime);
-                                    xDatasChild.Add(xAccTime);
+                                    XElement xDrvAccTime = new XElement("AccTime", chartData2.AccelerationTime);
+                                    xDatasChild.Add(xDrvAccTime);
 
-                                    XElement xDecTime = new XElement("DecTime", chartData2.DecelerationTime);
-                                    xDatasChild.Add(xDecTime);
+                                    XElement xDrvDecTime = new XElement("DecTime", chartData2.DecelerationTime);
+                                    xDatasChild.Add(xDrvDecTime);
 
                                     XElement xAcc = new XElement("Acceleration", chartData2.Acceleration);
                                     xDatasChild.Add(xAcc);
@@ -263,13 +263,13 @@ namespace MAWorks.Function.Model
                                     XElement xSLink = new XElement("LinkSrcDef");
                                     xDatasChild.Add(xSLink);
 
-                                    if (chartData2.LinkSrcData != null && chartData2.LinkSrcData.UnitType != UnitTypes.NULL)
+                                    if (chartData2.LinkSrcData != null && chartData2.LinkSrcData.UnitType != UnitTypes.Unknown)
                                     {
-                                        XElement xUnitType = new XElement("Type", (int)chartData2.LinkSrcData.UnitType);
-                                        xSLink.Add(xUnitType);
+                                        XElement xSrcUnitType = new XElement("Type", (int)chartData2.LinkSrcData.UnitType);
+                                        xSLink.Add(xSrcUnitType);
 
-                                        XElement xUnitNo = new XElement("No", chartData2.LinkSrcData.UnitNo);
-                                        xSLink.Add(xUnitNo);
+                                        XElement xSrcUnitNo = new XElement("No", chartData2.LinkSrcData.UnitNo);
+                                        xSLink.Add(xSrcUnitNo);
 
                                         XElement xStartTIme = new XElement("StartTime", chartData2.LinkSrcData.StartTime);
                                         xSLink.Add(xStartTIme);
@@ -277,16 +277,16 @@ namespace MAWorks.Function.Model
 
                                     foreach (CLinkCommandData linkDst in chartData2.LinkDstDataList)
                                     {
-                                        if (linkDst.UnitType != UnitTypes.NULL)
+                                        if (linkDst.UnitType != UnitTypes.Unknown)
                                         {
                                             XElement xELink = new XElement("LinkDstDefList");
                                             xDatasChild.Add(xELink);
 
-                                            XElement xUnitType = new XElement("Type", (int)linkDst.UnitType);
-                                            xELink.Add(xUnitType);
+                                            XElement xDstUnitType = new XElement("Type", (int)linkDst.UnitType);
+                                            xELink.Add(xDstUnitType);
 
-                                            XElement xUnitNo = new XElement("No", linkDst.UnitNo);
-                                            xELink.Add(xUnitNo);
+                                            XElement xDstUnitNo = new XElement("No", linkDst.UnitNo);
+                                            xELink.Add(xDstUnitNo);
 
                                             XElement xStartTIme = new XElement("StartTime", linkDst.StartTime);
                                             xELink.Add(xStartTIme);
@@ -367,13 +367,13 @@ namespace MAWorks.Function.Model
                                     XElement xSLink = new XElement("LinkSrcDef");
                                     xDatasChild.Add(xSLink);
 
-                                    if (chartData2.LinkSrcData != null && chartData2.LinkSrcData.UnitType != UnitTypes.NULL)
+                                    if (chartData2.LinkSrcData != null && chartData2.LinkSrcData.UnitType != UnitTypes.Unknown)
                                     {
-                                        XElement xUnitType = new XElement("Type", (int)chartData2.LinkSrcData.UnitType);
-                                        xSLink.Add(xUnitType);
+                                        XElement xSrcUnitType = new XElement("Type", (int)chartData2.LinkSrcData.UnitType);
+                                        xSLink.Add(xSrcUnitType);
 
-                                        XElement xUnitNo = new XElement("No", chartData2.LinkSrcData.UnitNo);
-                                        xSLink.Add(xUnitNo);
+                                        XElement xSrcUnitNo = new XElement("No", chartData2.LinkSrcData.UnitNo);
+                                        xSLink.Add(xSrcUnitNo);
 
                                         XElement xStartTIme = new XElement("StartTime", chartData2.LinkSrcData.StartTime);
                                         xSLink.Add(xStartTIme);
@@ -381,16 +381,16 @@ namespace MAWorks.Function.Model
 
                                     foreach (CLinkCommandData linkDst in chartData2.LinkDstDataList)
                                     {
-                                        if (linkDst.UnitType != UnitTypes.NULL)
+                                        if (linkDst.UnitType != UnitTypes.Unknown)
                                         {
                                             XElement xELink = new XElement("LinkDstDefList");
                                             xDatasChild.Add(xELink);
 
-                                            XElement xUnitType = new XElement("Type", (int)linkDst.UnitType);
-                                            xELink.Add(xUnitType);
+                                            XElement xDstUnitType = new XElement("Type", (int)linkDst.UnitType);
+                                            xELink.Add(xDstUnitType);
 
-                                            XElement xUnitNo = new XElement("No", linkDst.UnitNo);
-                                            xELink.Add(xUnitNo);
+                                            XElement xDstUnitNo = new XElement("No", linkDst.UnitNo);
+                                            xELink.Add(xDstUnitNo);
 
                                             XElement xStartTIme = new XElement("StartTime", linkDst.StartTime);
                                             xELink.Add(xStartTIme);
@@ -463,13 +463,13 @@ namespace MAWorks.Function.Model
                                     XElement xSLink = new XElement("LinkSrcDef");
                                     xDatasChild.Add(xSLink);
 
-                                    if (chartData2.LinkSrcData != null && chartData2.LinkSrcData.UnitType != UnitTypes.NULL)
+                                    if (chartData2.LinkSrcData != null && chartData2.LinkSrcData.UnitType != UnitTypes.Unknown)
                                     {
-                                        XElement xUnitType = new XElement("Type", (int)chartData2.LinkSrcData.UnitType);
-                                        xSLink.Add(xUnitType);
+                                        XElement xSrcUnitType = new XElement("Type", (int)chartData2.LinkSrcData.UnitType);
+                                        xSLink.Add(xSrcUnitType);
 
-                                        XElement xUnitNo = new XElement("No", chartData2.LinkSrcData.UnitNo);
-                                        xSLink.Add(xUnitNo);
+                                        XElement xSrcUnitNo = new XElement("No", chartData2.LinkSrcData.UnitNo);
+                                        xSLink.Add(xSrcUnitNo);
 
                                         XElement xStartTIme = new XElement("StartTime", chartData2.LinkSrcData.StartTime);
                                         xSLink.Add(xStartTIme);
@@ -477,16 +477,16 @@ namespace MAWorks.Function.Model
 
                                     foreach (CLinkCommandData linkDst in chartData2.LinkDstDataList)
                                     {
-                                        if (linkDst.UnitType != UnitTypes.NULL)
+                                        if (linkDst.UnitType != UnitTypes.Unknown)
                                         {
                                             XElement xELink = new XElement("LinkDstDefList");
                                             xDatasChild.Add(xELink);
 
-                                            XElement xUnitType = new XElement("Type", (int)linkDst.UnitType);
-                                            xELink.Add(xUnitType);
+                                            XElement xDstUnitType = new XElement("Type", (int)linkDst.UnitType);
+                                            xELink.Add(xDstUnitType);
 
-                                            XElement xUnitNo = new XElement("No", linkDst.UnitNo);
-                                            xELink.Add(xUnitNo);
+                                            XElement xDstUnitNo = new XElement("No", linkDst.UnitNo);
+                                            xELink.Add(xDstUnitNo);
 
                                             XElement xStartTIme = new XElement("StartTime", linkDst.StartTime);
                                             xELink.Add(xStartTIme);

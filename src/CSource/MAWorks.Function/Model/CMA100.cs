@@ -91,7 +91,7 @@ namespace MAWorks.Function.Model
                    TimeScale = (TimeScales)(int)(p.Element("TimeScale")),
                    ChartCycleOffset = (decimal)p.Element("ChartCycle"),
                    CommandTimeOut = (decimal)p.Element("CommandTimeOut"),
-                   ChartRepeatType = ((uint)p.Element("ChartRepeatCount") != 0) ? ChartRepeatTypes.Period : ChartRepeatTypes.None,
+                   ChartRepeatType = ((uint)p.Element("ChartRepeatCount") != 0) ? ChartRepeatTypes.Count : ChartRepeatTypes.Forever,
                    ChartRepeatCount = (uint)p.Element("ChartRepeatCount"),
                    OverRide = (OverRides)(int)p.Element("OverRide"),
                  };
@@ -381,7 +381,7 @@ namespace MAWorks.Function.Model
           {
             foreach (CDriveDataBase driveData in chartPage.DriveList)
             {
-              if ((driveData.LinkSrcData != null) && (driveData.LinkSrcData.UnitType == UnitTypes.None))
+              if ((driveData.LinkSrcData != null) && (driveData.LinkSrcData.UnitType == UnitTypes.Unknown))
               {
                 driveData.LinkSrcData = null;
               }

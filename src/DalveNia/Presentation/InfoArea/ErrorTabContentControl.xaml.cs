@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
-namespace DalveNia.Presentation.InfoArea
+namespace MAWorks.Presentation.InfoArea
 {
     /// <summary>
     /// Interaction logic for ErrorTabContentControl.xaml

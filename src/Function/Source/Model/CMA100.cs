@@ -31,7 +31,7 @@ namespace MAWorks.Function.Model
                 ushort OvMaskP = (ushort)(~OvMask);
 
                 ushort Ov;
-                if (OverRides.Not_Set == in_Override)
+                if (OverRides.Percent_100 == in_Override)
                 {
                     Ov = 0;
                 }
@@ -98,7 +98,7 @@ namespace MAWorks.Function.Model
                 foreach (MAWorks.Data.CBindInfo info in prjData.ChartDef.OutputSignalBindList)
                 {
                     // 未定義はコマンド外部出力信号ではない
-                    if (info.ModuleId.Length <= 0 || MAWorks.Data.BindSignalType.NONE == info.SignalType)
+                    if (info.ModuleId.Length <= 0 || MAWorks.Data.SignalTypes.Unknown == info.SignalType)
                         continue;
 
                     if (info.SignalId != in_Id || info.SignalSubId != in_SubId)

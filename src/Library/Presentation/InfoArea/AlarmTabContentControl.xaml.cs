@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace DalveNia.Presentation.InfoArea
+namespace MAWorks.Presentation.InfoArea
 {
     public partial class AlarmTabContentControl : UserControl
     {

@@ -4,11 +4,8 @@ using System.Windows.Controls;
 
 using MAWorks.Data;
 using MAWorks.Presentation;
-using MAWorks.Presentation.Dialog;
-using MAWorks.Function.Info;
 using MAWorks.Function.Common;
 using MAWorks.Function.Define;
-using MAWorks.Presentation.Objects;
 
 namespace MAWorks.Data.Command
 {

@@ -2,17 +2,10 @@ using System;
 using System.Windows.Controls;
 
 using MAWorks.Data;
-using MAWorks.Data.Manager;
-using MAWorks.Function.Provider;
 using MAWorks.Presentation;
-using MAWorks.Function.ModelProcess;
 using MAWorks.Function.Model;
 using MAWorks.Function.Define;
 using MAWorks.Function.Common;
-using MAWorks.Presentation.Object;
-using MAWorks.Presentation.Dialog;
-using MAWorks.Presentation.Panels;
-using MAWorks.Presentation.ControlCtrl;
 
 namespace MAWorks.Data.Command
 {

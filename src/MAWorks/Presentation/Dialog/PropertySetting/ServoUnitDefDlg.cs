@@ -2,7 +2,6 @@ namespace MAWorks.Presentation.PropertySetting
 {
   using System.Windows;
   using System.Windows.Controls;
-  using MAWorks.Common;
   using MAWorks.Data;
   using MAWorks.Function;
   using MAWorks.Function.Common;

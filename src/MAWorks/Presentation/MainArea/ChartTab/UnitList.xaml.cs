@@ -321,7 +321,7 @@ namespace MAWorks.Presentation.MainArea.ChartTab
             {
                 CFunctionManager manager = CFunctionManager.GetInstance();
 
-                if (manager.CompareStatus(in_oldValue, (int)StatusValue.Connect))
+                if (manager.CompareStatus(in_oldValue, (int)StatusValue.Online))
                 {
                     // 切断したらリストを初期位置に戻す
                     this.uiUnitListScrollViewer.ScrollToTop();
@@ -339,7 +339,7 @@ namespace MAWorks.Presentation.MainArea.ChartTab
                     this.UpdateOverrideStatus();
                 }
 
-                if (manager.CompareStatus(in_oldValue, (int)StatusValue.PowerOn))
+                if (manager.CompareStatus(in_oldValue, (int)StatusValue.BreakWire))
                 {
                     // コントローラから切断要求を受けた場合
                     this.UpdateCharts();
@@ -1227,7 +1227,7 @@ namespace MAWorks.Presentation.MainArea.ChartTab
 
                 this.ContextMenuParent = linkArrow;
 
-                this.uiLinkArrowContextMenu.IsOpen = true;
+                ((ContextMenu)this.Resources["LinkArrowContextMenu"]).IsOpen = true;
             }
             catch (Exception ex)
             {

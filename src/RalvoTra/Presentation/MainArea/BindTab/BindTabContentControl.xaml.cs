@@ -134,7 +134,7 @@ namespace MAWorks.Presentation.MainArea.BindTab
                 //オンライン再生が無効になった時、入力信号のボタン・ランプを有効化する
 
                 CFunctionManager functionMng = CFunctionManager.GetInstance();
-                if (functionMng.CompareStatus(in_oldValue, StatusValue.Online) == true)
+                if (functionMng.CompareStatus(in_oldValue, (int)StatusValue.Online) == true)
                 {
                     if (functionMng.GetStatus(StatusValue.Online) == true)
                     {

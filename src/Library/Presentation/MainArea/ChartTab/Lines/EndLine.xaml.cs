@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace DalveNia.Presentation.MainArea.ChartTab.Lines
+namespace MAWorks.Presentation.MainArea.ChartTab.Lines
 {
     public partial class EndLine : UserControl
     {

@@ -1617,7 +1617,7 @@ namespace MAWorks.Presentation.MainArea.ChartTab
                 }
 
                 this.ContextMenuParent = CommandData;
-                this.uiCommandHitTestContextMenu.IsOpen = true;
+                ((ContextMenu)this.Resources["CommandHitTestContextMenu"]).IsOpen = true;
             }
             catch (Exception ex)
             {

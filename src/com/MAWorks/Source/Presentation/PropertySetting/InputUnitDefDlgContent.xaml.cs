@@ -10,7 +10,6 @@ using System.Windows.Media.Animation;
 using MAWorks.Function;
 using MAWorks.Function.Define;
 using MAWorks.Function.Common;
-using MAWorks.Presentation.Common;
 using MAWorks.Data;
 using MAWorks.Resources;
 

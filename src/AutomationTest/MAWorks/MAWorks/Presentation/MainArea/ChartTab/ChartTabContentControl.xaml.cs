@@ -52,7 +52,7 @@ namespace MAWorks.Presentation.MainArea.ChartTab
             {
                 CFunctionManager FuncManager = CFunctionManager.GetInstance();
 
-                if (FuncManager.CompareStatus(in_oldValue, (int)StatusValue.Bind))
+                if (FuncManager.CompareStatus(in_oldValue, (int)StatusValue.Online))
                 {
                     if (FuncManager.GetStatus(StatusValue.Online))
                     {
