@@ -164,7 +164,7 @@ namespace MAWorks.Presentation.MainArea.BindTab
                 List<Object> ObjectList = new List<Object>();
 
                 BindDeviceInfo Device = new BindDeviceInfo();
-                Device.DeviceDispName = RalvoNia.GetString("UNDEFINED");
+                Device.DeviceDispName = YeResource.GetString("UNDEFINED");
                 Device.DeviceID = "";
                 Device.StationNo = -1;
                 Device.InputSignalNum = 0;

@@ -154,7 +154,7 @@ namespace MAWorks.Presentation.MainArea.Dialogs
                 {
                     this.uiTextBox_CommandSpeed.Foreground = new SolidColorBrush(Colors.Red);
                 }
-                this.uiLabel_CommandSpeed_Unit.Text = string.Format(CResourceManager.GetString("UNIT_PER_SEC"), CCommon.GetCommandUnitString(this.ServoUnitDef.CommandUnit));
+                this.uiLabel_CommandSpeed_Unit.Text = string.Format(YeResource.GetString("UNIT_PER_SEC"), CCommon.GetCommandUnitString(this.ServoUnitDef.CommandUnit));
 
                 // 説明
                 this.uiTextBox_Comment.Text = in_CommandData.CommentTitle;
@@ -164,27 +164,27 @@ namespace MAWorks.Presentation.MainArea.Dialogs
                     case AccelerationUnits.sec:
                         {
                             // 加速時間
-                            this.uiLabel_Acc.Text = CResourceManager.GetString("ACCTIME");
+                            this.uiLabel_Acc.Text = YeResource.GetString("ACCTIME");
                             this.uiTextBox_Acc.Text = CCommon.DecimalToString(in_CommandData.AccelerationTime, 2);
-                            this.uiLabel_Acc_Unit.Text = CResourceManager.GetString("UNIT_SEC");
+                            this.uiLabel_Acc_Unit.Text = YeResource.GetString("UNIT_SEC");
 
                             // 減速時間
-                            this.uiLabel_Dec.Text = CResourceManager.GetString("DECTIME");
+                            this.uiLabel_Dec.Text = YeResource.GetString("DECTIME");
                             this.uiTextBox_Dec.Text = CCommon.DecimalToString(in_CommandData.DecelerationTime, 2);
-                            this.uiLabel_Dec_Unit.Text = CResourceManager.GetString("UNIT_SEC");
+                            this.uiLabel_Dec_Unit.Text = YeResource.GetString("UNIT_SEC");
                         }
                         break;
                     case AccelerationUnits.CommandUnit_per_secX2:
                         {
                             // 加速度
-                            this.uiLabel_Acc.Text = CResourceManager.GetString("ACC");
+                            this.uiLabel_Acc.Text = YeResource.GetString("ACC");
                             this.uiTextBox_Acc.Text = CCommon.DecimalToString(in_CommandData.Acceleration, 3);
-                            this.uiLabel_Acc_Unit.Text = string.Format(CResourceManager.GetString("UNIT_PER_SECX2"), CCommon.GetCommandUnitString(this.ServoUnitDef.CommandUnit));
+                            this.uiLabel_Acc_Unit.Text = string.Format(YeResource.GetString("UNIT_PER_SECX2"), CCommon.GetCommandUnitString(this.ServoUnitDef.CommandUnit));
 
                             // 減速度
-                            this.uiLabel_Dec.Text = CResourceManager.GetString("DEC");
+                            this.uiLabel_Dec.Text = YeResource.GetString("DEC");
                             this.uiTextBox_Dec.Text = CCommon.DecimalToString(in_CommandData.Deceleration, 3);
-                            this.uiLabel_Dec_Unit.Text = string.Format(CResourceManager.GetString("UNIT_PER_SECX2"), CCommon.GetCommandUnitString(this.ServoUnitDef.CommandUnit));
+                            this.uiLabel_Dec_Unit.Text = string.Format(YeResource.GetString("UNIT_PER_SECX2"), CCommon.GetCommandUnitString(this.ServoUnitDef.CommandUnit));
                         }
                         break;
                     default:
@@ -672,7 +672,7 @@ namespace MAWorks.Presentation.MainArea.Dialogs
                 // 入力内容チェック
                 if (this.CheckChildrenValue())
                 {
-                    MessageBox.Show(CResourceManager.GetString("MESSAGE_INVALID_VALUE"), App.GetTitle(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    MessageBox.Show(YeResource.GetString("MESSAGE_INVALID_VALUE"), App.GetTitle(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     return;
                 }
 
@@ -681,13 +681,13 @@ namespace MAWorks.Presentation.MainArea.Dialogs
                 CCommandData CommandData = this.GetCommandData();
                 if (CommandData.CorrectionSpeed <= 0)
                 {
-                    MessageBox.Show(CResourceManager.GetString("MESSAGE_COMMANDEDITDLG_CORRECTSPEED_ZERO"), App.GetTitle(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    MessageBox.Show(YeResource.GetString("MESSAGE_COMMANDEDITDLG_CORRECTSPEED_ZERO"), App.GetTitle(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     return;
                 }
                 if (CommandData.EndTime > CCommonDef.Chart_Time_Max)
                 {
                     // 最大時間を超えた場合終了
-                    MessageBox.Show(string.Format(CResourceManager.GetString("MESSAGE_COMMANDEDITDLG_MAXTIMEOVER"),
+                    MessageBox.Show(string.Format(YeResource.GetString("MESSAGE_COMMANDEDITDLG_MAXTIMEOVER"),
                                                   CCommon.DecimalToString(CCommonDef.Chart_Time_Max, 2)
                                                   ), App.GetTitle(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     return;
@@ -700,11 +700,11 @@ namespace MAWorks.Presentation.MainArea.Dialogs
                     if (!bJudgeMaxCmdSpeed)
                     {
                         // 指令があった場合終了
-                        MessageBox.Show(CResourceManager.GetString("MESSAGE_COMMANDEDITDLG_COLLISIONDRIVE"), App.GetTitle(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        MessageBox.Show(YeResource.GetString("MESSAGE_COMMANDEDITDLG_COLLISIONDRIVE"), App.GetTitle(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     }
                     else
                     {
-                        MessageBox.Show(string.Format(CResourceManager.GetString("MESSAGE_COMMANDEDITDLG_MAXTIMEOVER"),
+                        MessageBox.Show(string.Format(YeResource.GetString("MESSAGE_COMMANDEDITDLG_MAXTIMEOVER"),
                                                       CCommon.DecimalToString(CCommonDef.Chart_Time_Max, 2)
                                                       ), App.GetTitle(), MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         return;
@@ -716,7 +716,7 @@ namespace MAWorks.Presentation.MainArea.Dialogs
                 // 指令速度が変更された場合メッセージ
                 if (CommandData.CorrectionSpeed != CommandData.SpeedReference)
                 {
-                    string strCommandSpeedMessage = CResourceManager.GetString("MESSAGE_CORRECTION_SPEED");
+                    string strCommandSpeedMessage = YeResource.GetString("MESSAGE_CORRECTION_SPEED");
                     MessageBox.Show(string.Format(   strCommandSpeedMessage,
                                                     CCommon.DecimalToString(CommandData.SpeedReference, 3),
                                                     CCommon.DecimalToString(CommandData.CorrectionSpeed, 3)),
