@@ -748,6 +748,7 @@ namespace MAWorks.Presentation.MainArea.ChartTab
                     this.uiListItemGrid_Add.Visibility = Visibility.Collapsed;
                     return;
                 }
+                this.uiListItemGrid_Add.Visibility = Visibility.Visible;
 
                 foreach (CUnitDefBase unitDef in this.UnitDefList)
                 {
