@@ -56,13 +56,18 @@ namespace MAWorksProvider
         #region 生成
 
         /// <summary>
-        /// 初期値：M5500 機種名とバージョン、M6000 自局IPアドレス、M6002 サブネットマスク、それ以外は 0
+        /// 初期値：M5500 機種名とバージョン、M6000 自局IPアドレス、M6002 サブネットマスク、
+        /// M1253+100i エンコーダタイプ（全軸アブソ＝1）、それ以外は 0
         /// </summary>
         private CMAProvider()
         {
             byte[] model = Encoding.ASCII.GetBytes("JEPMC-MA100-E");
             Buffer.BlockCopy(model, 0, this._MRegister, 5500 * 2, model.Length);
             this.SetWord(5508, 1);
+            for (int i = 0; i < AXIS_NUM; i++)
+            {
+                this.SetWord(1253 + 100 * i, 1);
+            }
             this.SetLong(6000, ToHostOrder(this._MAAddress));
             this.SetLong(6002, ToHostOrder(IPAddress.Parse("255.255.255.0")));
         }
@@ -297,7 +302,8 @@ namespace MAWorksProvider
         }
 
         /// <summary>
-        /// 運転中は軸ごとのサーボON要求（M4201+8i bit0）を軸状態（M1200+100i bit0）に反映する
+        /// 運転中は軸ごとのサーボON要求（M4201+8i bit0）または全軸サーボON要求（M4001 bit3）を
+        /// 軸状態（M1200+100i bit0）に反映する
         /// </summary>
         private void ReflectServoOn()
         {
@@ -305,11 +311,12 @@ namespace MAWorksProvider
             {
                 return;
             }
+            int allAxis = (this._MRegister[4001 * 2] >> 3) & 1;
             for (int i = 0; i < AXIS_NUM; i++)
             {
                 int request = (4201 + 8 * i) * 2;
                 int status = (1200 + 100 * i) * 2;
-                this._MRegister[status] = (byte)((this._MRegister[status] & ~1) | (this._MRegister[request] & 1));
+                this._MRegister[status] = (byte)((this._MRegister[status] & ~1) | (this._MRegister[request] & 1) | allAxis);
             }
         }
 
