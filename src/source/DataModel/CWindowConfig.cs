@@ -53,12 +53,12 @@ namespace MAWorks.Data {
         public CWindowConfig() {
             this.MainWindowConfig = new CMainWindowConfig();
             this.InfoAreaConfig = new CInfoAreaConfig();
-            this.ConfigDlgConfig = new CPropertyDialogConfig(400, 600, 150);
-            this.ServoUnitDefDlgConfig = new CPropertyDialogConfig(600, 800, 150);
-            this.InputUnitDefDlgConfig = new CPropertyDialogConfig(600, 800, 150);
-            this.OutputUnitDefDlgConfig = new CPropertyDialogConfig(600, 800, 150);
-            this.CommunicationSettingDlgCongig = new CPropertyDialogConfig(600, 800, 150);
-            this.PLCCommunicationSettingDlgCongig = new CPropertyDialogConfig(600, 800, 150);
+            this.ConfigDlgConfig = new CPropertyDialogConfig(400, 600, 400);
+            this.ServoUnitDefDlgConfig = new CPropertyDialogConfig(600, 800, 400);
+            this.InputUnitDefDlgConfig = new CPropertyDialogConfig(600, 800, 400);
+            this.OutputUnitDefDlgConfig = new CPropertyDialogConfig(600, 800, 400);
+            this.CommunicationSettingDlgCongig = new CPropertyDialogConfig(600, 800, 400);
+            this.PLCCommunicationSettingDlgCongig = new CPropertyDialogConfig(600, 800, 400);
         }
         #endregion
     }
