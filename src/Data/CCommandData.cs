@@ -77,7 +77,7 @@ namespace MAWorks.Data
 			try
 			{
 				oClone = new CCommandData();
-				oClone.CopyDriveDataInfo(this);
+				oClone.CopyDriveDataInfo(this, true);
 			}
 			catch (Exception ex)
 			{
@@ -87,14 +87,15 @@ namespace MAWorks.Data
 		}
 
 		/// <summary>
-		/// 指令情報のｺﾋﾟｰ
+		/// 指令情報のｺﾋﾟｰ(既定ではﾘﾝｸ情報を除く。ﾃﾞﾌｫﾙﾄ指令のﾃﾝﾌﾟﾚｰﾄ用)
 		/// </summary>
 		/// <param name="in_CommandData">ｺﾋﾟｰ元</param>
-		public void CopyDriveDataInfo(CCommandData in_CommandData)
+		/// <param name="in_bCopyLink">true:ﾘﾝｸ情報もｺﾋﾟｰする(複製)</param>
+		public void CopyDriveDataInfo(CCommandData in_CommandData, Boolean in_bCopyLink = false)
 		{
 			try
 			{
-				this.CopyDriveDataBaseInfo(in_CommandData);
+				this.CopyDriveDataBaseInfo(in_CommandData, in_bCopyLink);
 				this.DecStartTime = in_CommandData.DecStartTime;
 				this.SpeedReference = in_CommandData.SpeedReference;
 				this.CorrectionSpeed = in_CommandData.CorrectionSpeed;

@@ -216,7 +216,8 @@ namespace MAWorks.Data
 		/// 基底部分(時刻、ｺﾒﾝﾄ、ﾘﾝｸ情報)のｺﾋﾟｰ
 		/// </summary>
 		/// <param name="in_DriveData">ｺﾋﾟｰ元</param>
-		protected void CopyDriveDataBaseInfo(CDriveDataBase in_DriveData)
+		/// <param name="in_bCopyLink">false:ﾘﾝｸ情報はｺﾋﾟｰせず、ﾘﾝｸ無しにする</param>
+		protected void CopyDriveDataBaseInfo(CDriveDataBase in_DriveData, Boolean in_bCopyLink = true)
 		{
 			try
 			{
@@ -224,11 +225,14 @@ namespace MAWorks.Data
 				this.EndTime = in_DriveData.EndTime;
 				this.CommentTitle = in_DriveData.CommentTitle;
 				this.CommentDetail = in_DriveData.CommentDetail;
-				this.LinkSrcData = (in_DriveData.LinkSrcData != null) ? in_DriveData.LinkSrcData.Clone() : null;
+				this.LinkSrcData = (in_bCopyLink && in_DriveData.LinkSrcData != null) ? in_DriveData.LinkSrcData.Clone() : null;
 				this.LinkDstDataList = new List<CLinkCommandData>();
-				foreach (CLinkCommandData item in in_DriveData.LinkDstDataList)
+				if (in_bCopyLink)
 				{
-					this.LinkDstDataList.Add(item.Clone());
+					foreach (CLinkCommandData item in in_DriveData.LinkDstDataList)
+					{
+						this.LinkDstDataList.Add(item.Clone());
+					}
 				}
 				this.wk_EventIndex = in_DriveData.wk_EventIndex;
 			}

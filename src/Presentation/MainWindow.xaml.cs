@@ -345,6 +345,7 @@ namespace MAWorks.Presentation
             try
             {
                 this.UpdateTitle();
+                this.UpdateChartControls();
                 this.UpdateCommandStatus();
             }
             catch (Exception ex)
@@ -452,8 +453,8 @@ namespace MAWorks.Presentation
 
             this.uiAppMenu_New.IsEnabled = !isOnline;
             this.uiAppMenu_Open.IsEnabled = !isOnline;
-            this.uiAppMenu_Save.IsEnabled = isOpen;
-            this.uiAppMenu_SaveAs.IsEnabled = isOpen;
+            this.uiAppMenu_Save.IsEnabled = isOpen && !isOnline;
+            this.uiAppMenu_SaveAs.IsEnabled = isOpen && !isOnline;
             this.uiAppMenu_Export.IsEnabled = isOpen;
 
             this.uiUndo.IsEnabled = !isOnline && undoRedo.IsCanUndo;
@@ -802,7 +803,7 @@ namespace MAWorks.Presentation
                 return;
             }
             this.ChartDef.RemoveHoldTime(0);
-            CFunctionManager.GetInstance().SetHoldLineToMA(new List<decimal>() { 0 });
+            CFunctionManager.GetInstance().SetHoldLineToMA();
         }
 
         /// <summary>
@@ -811,6 +812,37 @@ namespace MAWorks.Presentation
         private void uiConnect_Click(object in_sender, RoutedEventArgs in_e)
         {
             CFunctionManager.GetInstance().Connect(-1);
+        }
+
+        /// <summary>
+        /// 接続のドロップダウン: プロジェクトの接続履歴(MAのIPアドレス)を並べる
+        /// </summary>
+        private void uiConnect_DropDownOpened(object in_sender, EventArgs in_e)
+        {
+            this.uiConnect.Items.Clear();
+            CProjectData prj = CData.GetInstance().ProjectData;
+            if (prj == null)
+            {
+                return;
+            }
+            List<CConnectionHistory> history = prj.CommunicationSetting.ConnectSetting.ConnectHistory;
+            for (int index = 0; index < history.Count; index++)
+            {
+                RibbonMenuItem item = new RibbonMenuItem();
+                item.Header = history[index].MA_IPAddress;
+                item.Tag = index;
+                item.Click += this.uiConnectHistory_Click;
+                this.uiConnect.Items.Add(item);
+            }
+        }
+
+        /// <summary>
+        /// 接続履歴から接続
+        /// </summary>
+        private void uiConnectHistory_Click(object in_sender, RoutedEventArgs in_e)
+        {
+            in_e.Handled = true;
+            CFunctionManager.GetInstance().Connect((int)((RibbonMenuItem)in_sender).Tag);
         }
 
         /// <summary>

@@ -220,6 +220,29 @@ namespace MAWorks.Tests
         }
 
         /// <summary>
+        /// リンクの付いた指令をデフォルトに設定しても(UnitList.SetDefaultCommand)、挿入した指令はリンクを持たず、
+        /// リンク元にもリンクが増えない
+        /// </summary>
+        [Fact]
+        public void DefaultFromLinkedCommandInsertsWithoutLink()
+        {
+            CChartDef chart = CTestChart.NewProject();
+            CServoUnitDef axis1 = CTestChart.AddUnit(chart, new CServoUnitDef(), 0, "Axis1");
+            CServoUnitDef axis2 = CTestChart.AddUnit(chart, new CServoUnitDef(), 1, "Axis2");
+            CCommandData src = CTestChart.InsertCommand(chart, axis1, 0m);
+            CTestChart.InsertCommand(chart, axis2, 1.5m);
+            chart.CreateLinkData(1, CTestChart.Link(axis1, 0m), CTestChart.Link(axis2, 1.5m));
+            axis2.DefaultCommandData = (CCommandData)chart.GetDriveData(CTestChart.Page(axis2), 1.5m);
+
+            CCommandData data = axis2.DefaultCommandData;
+            data.UpdateStartTime(3m);
+            DriveAddDelete(EditTypes.Add, axis2, data).Execute();
+
+            Assert.Null(chart.GetDriveData(CTestChart.Page(axis2), 3m).LinkSrcData);
+            Assert.Equal(1.5m, src.LinkDstDataList.Single().StartTime);
+        }
+
+        /// <summary>
         /// リンク元の指令を長くするとリンク先も同じだけ動き(CDriveModify)、元に戻せる。
         /// リンク先が次の指令にぶつかる変更は IsCanUpdateDriveData が拒む
         /// </summary>

@@ -325,6 +325,7 @@ namespace MAWorks.Presentation.MainArea.ChartTab
                 {
                     // 切断したらリストを初期位置に戻す
                     this.uiUnitListScrollViewer.ScrollToTop();
+                    this.UpdateCharts();
                 }
 
                 if (manager.CompareStatus(in_oldValue, (int)StatusValue.Running))
@@ -858,6 +859,11 @@ namespace MAWorks.Presentation.MainArea.ChartTab
         {
             try
             {
+                if (this.ChartDef == null)
+                {
+                    return;
+                }
+
                 this.UpdateTimeScrollBar(in_bInit);
                 this.UpdateTimeHeader();
                 this.UpdateUnitListEnabled();

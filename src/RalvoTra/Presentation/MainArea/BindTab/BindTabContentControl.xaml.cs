@@ -114,6 +114,12 @@ namespace MAWorks.Presentation.MainArea.BindTab
 
                 //モニタ要求通知
                 functionMng.MonitorRequest += BindTabContentControl_MonitorRequest;
+
+                //読み込み前に開かれたプロジェクトの信号リストを作成
+                if (dataObj.ProjectData != null)
+                {
+                    BindTabContentControl_ProjectDataChanged(dataObj, dataObj.ProjectData);
+                }
             }
             catch (Exception ex)
             {
