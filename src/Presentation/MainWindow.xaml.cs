@@ -336,9 +336,17 @@ namespace MAWorks.Presentation
         /// </summary>
         private void MainWindow_StatusChanged(object in_Sender, int in_oldValue)
         {
+            this.UpdateWindow();
+        }
+
+        /// <summary>
+        /// タイトル、リボンのチャート設定とコマンドの有効状態を更新する(状態・プロジェクトデータの変更時)
+        /// </summary>
+        private void UpdateWindow()
+        {
             if (!this.Dispatcher.CheckAccess())
             {
-                this.Dispatcher.BeginInvoke(new Action(() => this.MainWindow_StatusChanged(in_Sender, in_oldValue)));
+                this.Dispatcher.BeginInvoke(new Action(this.UpdateWindow));
                 return;
             }
 
@@ -533,22 +541,7 @@ namespace MAWorks.Presentation
         /// </summary>
         private void MainWindow_ProjectDataChanged(Object in_sender, CProjectData in_PrjData)
         {
-            if (!this.Dispatcher.CheckAccess())
-            {
-                this.Dispatcher.BeginInvoke(new Action(() => this.MainWindow_ProjectDataChanged(in_sender, in_PrjData)));
-                return;
-            }
-
-            try
-            {
-                this.UpdateTitle();
-                this.UpdateChartControls();
-                this.UpdateCommandStatus();
-            }
-            catch (Exception ex)
-            {
-                CMAException.ThrowException(ex);
-            }
+            this.UpdateWindow();
         }
 
         /// <summary>
