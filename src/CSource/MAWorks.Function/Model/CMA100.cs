@@ -107,8 +107,8 @@ namespace MAWorks.Function.Model
         }
         // 待ち時間
         data.ChartDef.HoldTimes =
-          (from p in e.Elements("ChartDefine").Elements("Setting").Elements("HoldTime").OrderBy(p => decimal.Parse(p.Value))
-           select decimal.Parse(p.Value)).ToList();
+          (from p in e.Elements("ChartDefine").Elements("Setting").Elements("HoldTime").OrderBy(p => (decimal)p)
+           select (decimal)p).ToList();
 
         // 対象軸の情報
         data.ChartDef.TargetAxis =
@@ -186,7 +186,7 @@ namespace MAWorks.Function.Model
                  {
                    PageNo = (int)p1.Element("PageNo"),
                    DriveList =
-                     (from p2 in p1.Descendants("DriveDefList").OrderBy(p2 => decimal.Parse(p2.Element("StartTime").Value))
+                     (from p2 in p1.Descendants("DriveDefList").OrderBy(p2 => (decimal)p2.Element("StartTime"))
                       select (CDriveDataBase)new CCommandData()
                       {
                         //コメント情報
@@ -262,7 +262,7 @@ namespace MAWorks.Function.Model
                  {
                    PageNo = (int)p1.Element("PageNo"),
                    DriveList =
-                     (from p2 in p1.Descendants("DriveDefList").OrderBy(p2 => decimal.Parse(p2.Element("StartTime").Value))
+                     (from p2 in p1.Descendants("DriveDefList").OrderBy(p2 => (decimal)p2.Element("StartTime"))
                       select (CDriveDataBase)new CSignalData()
                       {
                         //コメント情報
@@ -325,7 +325,7 @@ namespace MAWorks.Function.Model
                  {
                    PageNo = (int)p1.Element("PageNo"),
                    DriveList =
-                     (from p2 in p1.Descendants("DriveDefList").OrderBy(p2 => decimal.Parse(p2.Element("StartTime").Value))
+                     (from p2 in p1.Descendants("DriveDefList").OrderBy(p2 => (decimal)p2.Element("StartTime"))
                       select (CDriveDataBase)new CSignalData()
                       {
                         //コメント情報
