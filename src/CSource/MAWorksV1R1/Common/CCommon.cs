@@ -62,7 +62,8 @@ namespace MAWorks.Function.Common
                 if ((in_dcNum % in_dcInterval) == 0) {
                     bIsUpper = false;
                 } else {
-                    bIsUpper = ((in_dcNum % in_dcInterval) < (in_dcInterval / 2));
+                    bIsUpper = (in_dcNum > 0) ? ((in_dcNum % in_dcInterval) < (in_dcInterval / 2))
+                                              : ((in_dcNum % in_dcInterval) <= -(in_dcInterval / 2));
                 }
 
                 if (bIsUpper == false) {
@@ -1065,12 +1066,17 @@ namespace MAWorks.Function.Common
                 }
 
                 // 加減速度, 加減速時間, 減速度, 減速時間を求める
-                GetAccDecInfo(in_Speed,
+                RetErrorCode = GetAccDecInfo(in_Speed,
                               in_Unit,
                               ref in_Accel,
                               ref in_Decel,
                               ref in_AccelTime,
                               ref in_DecelTime);
+                if (MAWErrorCode.OK != RetErrorCode)
+                {
+                    out_Command.CorrectionSpeed = 0;
+                    goto Label_End;
+                }
 
                 // 符号算出
                 SGN = (0 <= CmdMvtAmt) ? 1 : (-1);
