@@ -69,6 +69,7 @@ namespace MAWorks.Function.Model
                 }
 
                 MAWErrorCode read_err = CFunctionManager.GetInstance().RegisterRead(ref stRReq, ref pAnsPrm);
+                errorCode = read_err;
                 if (read_err == MAWErrorCode.OK)
                 {
                     iIndex = 0;
@@ -245,7 +246,7 @@ namespace MAWorks.Function.Model
 
                     //原点位置
                     wkData = axisUnitDef.StartPosition * (decimal)(Math.Pow(10, 3));
-                    errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(3, (ushort)(130 + (50 * indexAxis)), (uint)wkData);
+                    errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(3, (ushort)(130 + (50 * indexAxis)), unchecked((uint)(int)wkData));
                     if (errorCode != MAWErrorCode.OK)
                     {
                         break;
