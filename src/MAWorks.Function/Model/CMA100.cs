@@ -373,6 +373,11 @@ namespace MAWorks.Function.Model {
 
                     foreach (CBindInfo bindinfo in bindInfoList) {
 
+                        // 未登録のバインド情報は被り確認の対象外
+                        if (!(0 < bindinfo.ModuleId.Length && 0 < bindinfo.StationNo && 0 < bindinfo.SignalNo)) {
+                            continue;
+                        }
+
                         string stationNo = string.Format("{0}-ST:{1},NO:{2}", bindinfo.ModuleId, bindinfo.StationNo, bindinfo.SignalNo);
                         if (!ioDict.ContainsKey(stationNo)) {
                             ioDict[stationNo] = bindinfo;
