@@ -282,7 +282,7 @@ namespace MAWorks.Function.Model
                     for (i = 0; i < mrbk.Length; ++i)
                     {
                         Marshal.StructureToPtr(mrbk[i], ip, false);
-                        ip = (IntPtr)((int)ip + Marshal.SizeOf(mrbk[i]));
+                        ip = new IntPtr(ip.ToInt64() + Marshal.SizeOf(mrbk[i]));
                     }
                 }
 
@@ -374,7 +374,7 @@ namespace MAWorks.Function.Model
                     for (i = 0; i < mrbk.Length; ++i)
                     {
                         Marshal.StructureToPtr(mrbk[i], ip, false);
-                        ip = (IntPtr)((int)ip + Marshal.SizeOf(mrbk[i]));
+                        ip = new IntPtr(ip.ToInt64() + Marshal.SizeOf(mrbk[i]));
                     }
                 }
 
@@ -456,7 +456,7 @@ namespace MAWorks.Function.Model
                     for (i = 0; i < mrbk.Length; ++i)
                     {
                         Marshal.StructureToPtr(mrbk[i], ip, false);
-                        ip = (IntPtr)((int)ip + Marshal.SizeOf(mrbk[i]));
+                        ip = new IntPtr(ip.ToInt64() + Marshal.SizeOf(mrbk[i]));
                     }
                 }
 
