@@ -46,7 +46,7 @@ namespace MAWorks.Presentation.MainArea.ChartTab
 		#region プロパティ
 		/** 実体 */
 		public static readonly DependencyProperty	DirectionProperty
-			=DependencyProperty.Register( "Dependency", 
+			=DependencyProperty.Register( "Direction", 
 										typeof( ArrowDirection ), 
 										typeof( AssistArrow ),
 										new PropertyMetadata( ArrowDirection.Down, 
@@ -119,8 +119,6 @@ namespace MAWorks.Presentation.MainArea.ChartTab
 			
 			IsVisibleChanged			+=
 				new DependencyPropertyChangedEventHandler( AssistArrow_IsVisibleChanged );
-			ArrowPositionChanged		+=
-				new Action<double>( AssistArrow_ArrowPositionChanged );
 		}
 		#endregion
 		
@@ -136,11 +134,15 @@ namespace MAWorks.Presentation.MainArea.ChartTab
 			{
 				if( IsVisible )
 				{
+					ArrowPositionChanged		+=
+						new Action<double>( AssistArrow_ArrowPositionChanged );
 					StartAnimation();
 				}
 				else
 				{
 					StopAnimation();
+					ArrowPositionChanged		-=
+						new Action<double>( AssistArrow_ArrowPositionChanged );
 				}
 			}
 			catch( Exception l_e )
