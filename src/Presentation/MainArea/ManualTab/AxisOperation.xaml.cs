@@ -843,10 +843,7 @@ namespace MAWorks.Presentation.MainArea.ManualTab
                     return;
                 }
 
-                if (this.CheckChildrenValue_STEPP())
-                {
-                    return;
-                }
+                this.CheckChildrenValue_STEPP();
 
                 CFunctionManager.GetInstance().SetMainSignal_On("SIGI_RESET");
 
@@ -917,10 +914,7 @@ namespace MAWorks.Presentation.MainArea.ManualTab
                     return;
                 }
 
-                if (this.CheckChildrenValue_STEPM())
-                {
-                    return;
-                }
+                this.CheckChildrenValue_STEPM();
 
                 CFunctionManager.GetInstance().SetMainSignal_On("SIGI_RESET");
 
@@ -1082,10 +1076,7 @@ namespace MAWorks.Presentation.MainArea.ManualTab
                     return;
                 }
 
-                if (this.CheckChildrenValue_ABS())
-                {
-                    return;
-                }
+                this.CheckChildrenValue_ABS();
 
                 CFunctionManager.GetInstance().SetMainSignal_On("SIGI_RESET");
 
@@ -1228,10 +1219,7 @@ namespace MAWorks.Presentation.MainArea.ManualTab
                     return;
                 }
 
-                if (this.CheckChildrenValue_HOME())
-                {
-                    return;
-                }
+                this.CheckChildrenValue_HOME();
 
                 CFunctionManager.GetInstance().SetMainSignal_On("SIGI_RESET");
 
