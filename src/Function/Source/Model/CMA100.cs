@@ -253,7 +253,7 @@ namespace MAWorks.Function.Model
                     for (int cnt = 0; cnt < regPrm.Length; cnt++)
                     {
                         Marshal.StructureToPtr(regPrm[cnt], ptr, false);
-                        ptr = (IntPtr)((int)ptr + Marshal.SizeOf(regPrm[cnt]));
+                        ptr = (IntPtr)((long)ptr + Marshal.SizeOf(regPrm[cnt]));
                     }
 
                     rtn = CFunctionManager.GetInstance().RegisterWrite(ref regReq, ref regRes);
@@ -368,7 +368,7 @@ namespace MAWorks.Function.Model
                 for (int cnt = 0; cnt < regPrm.Length; cnt++)
                 {
                     Marshal.StructureToPtr(regPrm[cnt], ptr, false);
-                    ptr = (IntPtr)((int)ptr + Marshal.SizeOf(regPrm[cnt]));
+                    ptr = (IntPtr)((long)ptr + Marshal.SizeOf(regPrm[cnt]));
                 }
 
                 rtn = CFunctionManager.GetInstance().RegisterWrite(ref regReq, ref regRes);
@@ -471,7 +471,7 @@ namespace MAWorks.Function.Model
                 for (int cnt = 0; cnt < regPrm.Length; cnt++)
                 {
                     Marshal.StructureToPtr(regPrm[cnt], ptr, false);
-                    ptr = (IntPtr)((int)ptr + Marshal.SizeOf(regPrm[cnt]));
+                    ptr = (IntPtr)((long)ptr + Marshal.SizeOf(regPrm[cnt]));
                 }
 
                 rtn = CFunctionManager.GetInstance().RegisterWrite(ref regReq, ref regRes);
@@ -575,7 +575,7 @@ namespace MAWorks.Function.Model
                 for (int cnt = 0; cnt < regPrm.Length; cnt++)
                 {
                     Marshal.StructureToPtr(regPrm[cnt], ptr, false);
-                    ptr = (IntPtr)((int)ptr + Marshal.SizeOf(regPrm[cnt]));
+                    ptr = (IntPtr)((long)ptr + Marshal.SizeOf(regPrm[cnt]));
                 }
 
                 rtn = CFunctionManager.GetInstance().RegisterWrite(ref regReq, ref regRes);
@@ -714,7 +714,7 @@ namespace MAWorks.Function.Model
                 for (int cnt = 0; cnt < regPrm.Length; cnt++)
                 {
                     Marshal.StructureToPtr(regPrm[cnt], ptr, false);
-                    ptr = (IntPtr)((int)ptr + Marshal.SizeOf(regPrm[cnt]));
+                    ptr = (IntPtr)((long)ptr + Marshal.SizeOf(regPrm[cnt]));
                 }
 
                 rtn = CFunctionManager.GetInstance().RegisterWrite(ref regReq, ref regRes);
@@ -791,7 +791,7 @@ namespace MAWorks.Function.Model
                 for (int cnt = 0; cnt < regPrm.Length; cnt++)
                 {
                     Marshal.StructureToPtr(regPrm[cnt], ptr, false);
-                    ptr = (IntPtr)((int)ptr + Marshal.SizeOf(regPrm[cnt]));
+                    ptr = (IntPtr)((long)ptr + Marshal.SizeOf(regPrm[cnt]));
                 }
 
                 rtn = CFunctionManager.GetInstance().RegisterWrite(ref regReq, ref regRes);

@@ -61,7 +61,7 @@ namespace MAWorks.Function.Model
                     for (i = 0; i < readList.Length; i++)
                     {
                         Marshal.StructureToPtr(readList[i], pTmp, false);
-                        pTmp = (IntPtr)(pTmp.ToInt32() + Marshal.SizeOf(readList[i]));
+                        pTmp = (IntPtr)(pTmp.ToInt64() + Marshal.SizeOf(readList[i]));
                     }
 
                     MAWErrorCode ret = (CFunctionManager.GetInstance()).RegisterRead(ref readData, ref outValBuff);
@@ -128,7 +128,7 @@ namespace MAWorks.Function.Model
                     for (i = 0; i < readList.Length; i++)
                     {
                         Marshal.StructureToPtr(readList[i], pTmp, false);
-                        pTmp = (IntPtr)(pTmp.ToInt32() + Marshal.SizeOf(readList[i]));
+                        pTmp = (IntPtr)(pTmp.ToInt64() + Marshal.SizeOf(readList[i]));
                     }
 
                     MAWErrorCode ret = (CFunctionManager.GetInstance()).RegisterRead(ref readData, ref outValBuff);
@@ -218,7 +218,7 @@ namespace MAWorks.Function.Model
                 for (i = 0; i < readList.Length; i++)
                 {
                     Marshal.StructureToPtr(readList[i], pTmp, false);
-                    pTmp = (IntPtr)(pTmp.ToInt32() + Marshal.SizeOf(readList[i]));
+                    pTmp = (IntPtr)(pTmp.ToInt64() + Marshal.SizeOf(readList[i]));
                 }
 
                 MAWErrorCode ret = (CFunctionManager.GetInstance()).RegisterRead(ref readData, ref outValBuff);
@@ -286,7 +286,7 @@ namespace MAWorks.Function.Model
                 for (i = 0; i < readList.Length; i++)
                 {
                     Marshal.StructureToPtr(readList[i], pTmp, false);
-                    pTmp = (IntPtr)(pTmp.ToInt32() + Marshal.SizeOf(readList[i]));
+                    pTmp = (IntPtr)(pTmp.ToInt64() + Marshal.SizeOf(readList[i]));
                 }
 
                 MAWErrorCode ret = (CFunctionManager.GetInstance()).RegisterRead(ref readData, ref outValBuff);
@@ -361,7 +361,7 @@ namespace MAWorks.Function.Model
                 for (i = 0; i < readList.Length; i++)
                 {
                     Marshal.StructureToPtr(readList[i], pTmp, false);
-                    pTmp = (IntPtr)(pTmp.ToInt32() + Marshal.SizeOf(readList[i]));
+                    pTmp = (IntPtr)(pTmp.ToInt64() + Marshal.SizeOf(readList[i]));
                 }
 
                 MAWErrorCode ret = (CFunctionManager.GetInstance()).RegisterRead(ref readData, ref outValBuff);

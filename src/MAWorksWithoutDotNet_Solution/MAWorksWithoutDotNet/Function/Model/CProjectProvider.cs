@@ -161,7 +161,7 @@ namespace MAWorks.Function.Model
                 for (index = 0; index < blk.Length; index++)
                 {
                     Marshal.StructureToPtr(blk[index], pWork, false);
-                    pWork = (IntPtr)((Int32)pWork + Marshal.SizeOf(blk[index]));
+                    pWork = (IntPtr)((Int64)pWork + Marshal.SizeOf(blk[index]));
                 }
 
                 ret = CFunctionManager.GetInstance().RegisterRead(ref argBlk, ref ans);
@@ -422,7 +422,7 @@ namespace MAWorks.Function.Model
                     for (int i = 0; i < blks.Length; i++)
                     {
                         Marshal.StructureToPtr(blks[i], pWork, false);
-                        pWork = (IntPtr)((Int32)pWork + Marshal.SizeOf(blks[i]));
+                        pWork = (IntPtr)((Int64)pWork + Marshal.SizeOf(blks[i]));
                     }
 
                     /* 送信 */
