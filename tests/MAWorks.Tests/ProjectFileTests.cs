@@ -171,6 +171,32 @@ namespace MAWorks.Tests
         }
 
         /// <summary>
+        /// 小数点がカンマの環境(de-DE)でも、ファイルの時刻は小数点ピリオドで読む
+        /// </summary>
+        [Fact]
+        public void OpenProjectReadsTimesWhateverTheCulture()
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            XElement root = ProjectFile();
+            root.Descendants("HoldTime").First().Value = "0.5";
+            root.Descendants("UnitDefList").Single(u => (string)u.Element("Name") == "In1")
+                .Element("ChartPageDataList").Add(Drive(0.25m, 0.25m, null));
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                CMA100.GetInstance().OpenProjectFile(this.Write(root));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+
+            CChartDef chart = CData.GetInstance().ProjectData.ChartDef;
+            Assert.Equal(new[] { 0.5m, 1.0m }, chart.HoldTimes);
+            Assert.Equal(new[] { 0.25m, 0.3m }, chart.UnitDefList[0].ChartPageList[0].DriveList.Select(d => d.StartTime));
+        }
+
+        /// <summary>
         /// 読めないファイル(DTD付き・必須要素の欠落)は例外となり、開いているプロジェクトはそのまま残る
         /// </summary>
         [Fact]

@@ -39,7 +39,7 @@ namespace MAWorks.Tests
         }
 
         /// <summary>
-        /// 移動量0は PARAM_ERR の例外、補正後の速度が0になる移動量は ERR_SPEED_CORRECT_FAIL
+        /// 移動量0は PARAM_ERR の例外、補正後の速度が0になる移動量は ERR_SPEED_CORRECT_FAIL、範囲外の加減速は PARAM_ERR
         /// </summary>
         [Fact]
         public void ProfileRefusesZeroMovementAndUncorrectableSpeed()
@@ -51,6 +51,12 @@ namespace MAWorks.Tests
 
             Assert.Equal(MAWErrorCode.ERR_SPEED_CORRECT_FAIL,
                 CCommon.GetVelocityPlotData(0m, 0.00001m, 100m, AccelerationUnits.sec, 0, 0, 0.1m, 0.1m, ref command));
+            Assert.Equal(0m, command.CorrectionSpeed);
+
+            // 加速度指定で加速時間が範囲(3600秒)を越える指令は PARAM_ERR、補正速度0で設定できない
+            command = Plot(100m, AccelerationUnits.sec, 0m, 0.1m);
+            Assert.Equal(MAWErrorCode.PARAM_ERR,
+                CCommon.GetVelocityPlotData(0m, 100m, 100m, AccelerationUnits.CommandUnit_per_secX2, 0.001m, 0.001m, 0, 0, ref command));
             Assert.Equal(0m, command.CorrectionSpeed);
         }
 
@@ -74,13 +80,13 @@ namespace MAWorks.Tests
         }
 
         /// <summary>
-        /// 時刻は最も近い刻みに丸め(半分は切り上げ)、入力値は指定の小数桁を越える数字を受け付けない
+        /// 時刻は最も近い刻みに丸め(半分は0から遠い方、負の時刻も)、入力値は指定の小数桁を越える数字を受け付けない
         /// </summary>
         [Fact]
         public void TimesRoundToNearestStepAndInputKeepsDecimals()
         {
-            Assert.Equal(new[] { 1.23m, 1.24m, 0.4m, 2m },
-                new[] { (1.234m, 0.01m), (1.235m, 0.01m), (0.35m, 0.1m), (2m, 0.01m) }
+            Assert.Equal(new[] { 1.23m, 1.24m, 0.4m, 2m, 0m, -0.01m },
+                new[] { (1.234m, 0.01m), (1.235m, 0.01m), (0.35m, 0.1m), (2m, 0.01m), (-0.001m, 0.01m), (-0.009m, 0.01m) }
                     .Select(t => CCommon.GetNearbyNum(t.Item1, t.Item2)));
 
             decimal value;
