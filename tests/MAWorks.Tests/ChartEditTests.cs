@@ -7,7 +7,7 @@ using Xunit;
 namespace MAWorks.Tests
 {
     /// <summary>
-    /// チャート編集 (ジョブ6, 10, 11, 12): 画面と同じ組み立てでコマンドを作り、
+    /// チャート編集: 画面と同じ組み立てでコマンドを作り、
     /// CUndoRedoManager.Regist / Undo が呼ぶ Execute / UnExecute を直接呼ぶ
     /// (CUndoRedoManager は DependencyObject のためここでは生成できない)
     /// </summary>
@@ -40,9 +40,9 @@ namespace MAWorks.Tests
             return command;
         }
 
-        #region ジョブ
+        #region 操作
         /// <summary>
-        /// ジョブ6: チャート周期の補正時間の変更(リボン)は終了時刻を動かし、元に戻せる
+        /// チャート周期の補正時間の変更(リボン)は終了時刻を動かし、元に戻せる
         /// </summary>
         [Fact]
         public void ChartCycleOffsetCommandMovesEndLineAndUndoes()
@@ -61,7 +61,7 @@ namespace MAWorks.Tests
         }
 
         /// <summary>
-        /// ジョブ10: サーボのデフォルト指令を指定時刻(0.01秒に丸める)に挿入し、指令位置と周期が更新され、元に戻せる
+        /// サーボのデフォルト指令を指定時刻(0.01秒に丸める)に挿入し、指令位置と周期が更新され、元に戻せる
         /// </summary>
         [Fact]
         public void InsertCommandPlacesDefaultProfileAndUndoes()
@@ -88,7 +88,7 @@ namespace MAWorks.Tests
         }
 
         /// <summary>
-        /// ジョブ11: 入力ユニットの信号切替を削除し(画面はチャート上のデータそのものを渡す)、元に戻せる
+        /// 入力ユニットの信号切替を削除し(画面はチャート上のデータそのものを渡す)、元に戻せる
         /// </summary>
         [Fact]
         public void RemoveSignalAndUndo()
@@ -108,7 +108,7 @@ namespace MAWorks.Tests
         }
 
         /// <summary>
-        /// ジョブ12: 既存の指令へリンクし、タイマ(リンク元の終了からの待ち)を変えて先の指令を動かす
+        /// 既存の指令へリンクし、タイマ(リンク元の終了からの待ち)を変えて先の指令を動かす
         /// (画面の CreateLinkData と同じコマンド群)。元に戻すとリンクも位置も戻る
         /// </summary>
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 namespace MAWorks.Tests
 {
     /// <summary>
-    /// チャートデータの書き出し (ジョブ16: CMA100.ExportChartData, UTF-16 のタブ区切りテキスト)
+    /// チャートデータの書き出し (CMA100.ExportChartData, UTF-16 のタブ区切りテキスト)
     /// </summary>
     public class ExportTests : IDisposable
     {
@@ -39,7 +39,7 @@ namespace MAWorks.Tests
 
         #region テスト
         /// <summary>
-        /// ジョブ16: ユニットごとに見出し行と、指令1件1行(型・名前の列は2件目から空)を書き出す
+        /// ユニットごとに見出し行と、指令1件1行(型・名前の列は2件目から空)を書き出す
         /// </summary>
         [Fact]
         public void ExportWritesHeaderAndOneLinePerCommand()

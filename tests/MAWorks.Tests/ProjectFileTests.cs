@@ -9,11 +9,11 @@ using Xunit;
 namespace MAWorks.Tests
 {
     /// <summary>
-    /// プロジェクトファイル(*.mawx)を開く (ジョブ2: CMA100.OpenProjectFile)
+    /// プロジェクトファイル(*.mawx)を開く (CMA100.OpenProjectFile)
     /// </summary>
     /// <remarks>
     /// 拡張子・バージョン・機種の判定は CFunctionManager.OpenProjectFile にあり、
-    /// 保存(ジョブ1, 3, 4)は App.GetVersion / CFunctionManager.ProjectVersion を通るため、ここでは扱えない。
+    /// 保存は App.GetVersion / CFunctionManager.ProjectVersion を通るため、ここでは扱えない。
     /// </remarks>
     public class ProjectFileTests : IDisposable
     {
@@ -129,7 +129,7 @@ namespace MAWorks.Tests
 
         #region テスト
         /// <summary>
-        /// ジョブ2: 書いたファイルを開くと、設定・ユニット(行順)・指令・リンク・割付がプロジェクトデータになる
+        /// 書いたファイルを開くと、設定・ユニット(行順)・指令・リンク・割付がプロジェクトデータになる
         /// </summary>
         [Fact]
         public void OpenProjectReadsSettingsUnitsDrivesLinksAndBindings()

@@ -7,7 +7,7 @@ using Xunit;
 namespace MAWorks.Tests
 {
     /// <summary>
-    /// ユニット定義と信号割付 (ジョブ7, 8, 9, 14): UnitList / BindTabContentControl と同じ組み立てのコマンドを
+    /// ユニット定義と信号割付: UnitList / BindTabContentControl と同じ組み立てのコマンドを
     /// Execute / UnExecute する (既定値はマスタデータ=CFunctionManager から来るため、テストが値を与える)
     /// </summary>
     public class UnitDefTests
@@ -53,9 +53,9 @@ namespace MAWorks.Tests
         }
         #endregion
 
-        #region ジョブ
+        #region 操作
         /// <summary>
-        /// ジョブ7: サーボユニットの複写(UnitList.CopyServoUnit): 定義だけ写し、番号・名前・局番を振り直して追加し、元に戻せる
+        /// サーボユニットの複写(UnitList.CopyServoUnit): 定義だけ写し、番号・名前・局番を振り直して追加し、元に戻せる
         /// </summary>
         [Fact]
         public void CopyServoUnitAddsRenamedUnitAndUndoes()
@@ -84,7 +84,7 @@ namespace MAWorks.Tests
         }
 
         /// <summary>
-        /// ジョブ8: 入力ユニットを割付と一緒に追加し、割付ごと削除し、削除を元に戻すと割付も戻る
+        /// 入力ユニットを割付と一緒に追加し、割付ごと削除し、削除を元に戻すと割付も戻る
         /// </summary>
         [Fact]
         public void AddAndRemoveInputUnitWithItsBinding()
@@ -116,7 +116,7 @@ namespace MAWorks.Tests
         }
 
         /// <summary>
-        /// ジョブ9: 出力ユニットの名前の変更(UnitList.MakeEditOutputCommandGroup): 割付が新しい名前に付け替わり、元に戻せる
+        /// 出力ユニットの名前の変更(UnitList.MakeEditOutputCommandGroup): 割付が新しい名前に付け替わり、元に戻せる
         /// </summary>
         [Fact]
         public void RenameOutputUnitMovesBindingAndUndoes()
@@ -151,7 +151,7 @@ namespace MAWorks.Tests
         }
 
         /// <summary>
-        /// ジョブ14: 割付タブで信号の接続先を変え(BindTabContentControl.UpdateBindInfo)、外し、元に戻せる
+        /// 割付タブで信号の接続先を変え(BindTabContentControl.UpdateBindInfo)、外し、元に戻せる
         /// </summary>
         [Fact]
         public void BindSignalChangeAndClearThenUndo()
