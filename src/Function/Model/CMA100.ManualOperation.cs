@@ -48,7 +48,7 @@ namespace MAWorks.Function.Model
                     rtn = MAWErrorCode.PARAM_ERR;
                     goto FUNC_END;
                 }
-                rtn = CFunctionManager.GetInstance().RegisterWriteBit(3, 4001, Ov, OvMaskP);
+                rtn = CFunctionManager.GetInstance().RegisterWriteBit(CRegisterDefine.REGTYPE_M, 4001, Ov, OvMaskP);
             }
             catch (Exception e)
             {
@@ -121,7 +121,7 @@ namespace MAWorks.Function.Model
 
                 data = (ushort)(in_IsOn ? 1 : 0);
 
-                rtn = CFunctionManager.GetInstance().RegisterWriteWORD(3, (uint)(500 + 4 * SigCnt), data);
+                rtn = CFunctionManager.GetInstance().RegisterWriteWORD(CRegisterDefine.REGTYPE_M, (uint)(500 + 4 * SigCnt), data);
             }
             catch (Exception e)
             {
@@ -145,7 +145,7 @@ namespace MAWorks.Function.Model
             try
             {
                 data = (ushort)(in_IsOn? 1  : 0);
-                rtn = CFunctionManager.GetInstance().RegisterWriteWORD(3, 14, data);
+                rtn = CFunctionManager.GetInstance().RegisterWriteWORD(CRegisterDefine.REGTYPE_M, 14, data);
             }
             catch (Exception e)
             {
@@ -228,16 +228,16 @@ namespace MAWorks.Function.Model
                     uint iSpeed = (uint)dSpeed;
 
                     int i = 0;
-                    regPrm[i].Reg = 3;
-                    regPrm[i].Type = 32;
+                    regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                    regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                     regPrm[i].Address = 106u + 50u * index;
                     regPrm[i].Number = 2;
                     regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
                     Marshal.StructureToPtr(iSpeed, regPrm[i].pBuffer, false);
 
                     i++;
-                    regPrm[i].Reg = 3;
-                    regPrm[i].Type = 16;
+                    regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                    regPrm[i].Type = CRegisterDefine.DATATYPE_WORD;
                     regPrm[i].Address = 4201u + 8u * index;
                     regPrm[i].Number = 1;
                     regPrm[i].pBuffer = Marshal.AllocCoTaskMem(2);
@@ -331,8 +331,8 @@ namespace MAWorks.Function.Model
                 decimal par = in_Movement * (decimal)Math.Pow(10, 3);
                 uint dat = (uint)par;
                 int i = 0;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 108u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
@@ -341,8 +341,8 @@ namespace MAWorks.Function.Model
                 par = in_Speed * (decimal)Math.Pow(10, 3);
                 dat = (uint)par;
                 i++;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 112u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
@@ -351,8 +351,8 @@ namespace MAWorks.Function.Model
                 par = in_Speed * (decimal)Math.Pow(10, 3);
                 dat = (uint)par;
                 i++;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 134u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
@@ -434,8 +434,8 @@ namespace MAWorks.Function.Model
                 decimal par = in_Movement * (decimal)Math.Pow(10, 3);
                 uint dat = (uint)par;
                 int i = 0;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 110u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
@@ -444,8 +444,8 @@ namespace MAWorks.Function.Model
                 par = in_Speed * (decimal)Math.Pow(10, 3);
                 dat = (uint)par;
                 i++;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 112u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
@@ -454,8 +454,8 @@ namespace MAWorks.Function.Model
                 par = in_Speed * (decimal)Math.Pow(10, 3);
                 dat = (uint)par;
                 i++;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 134u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
@@ -540,8 +540,8 @@ namespace MAWorks.Function.Model
                 decimal par = in_Position * (decimal)Math.Pow(10, 3);
                 int dat1 = (int)par;
                 int i = 0;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 114u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
@@ -550,16 +550,16 @@ namespace MAWorks.Function.Model
                 par = in_Speed * (decimal)Math.Pow(10, 3);
                 uint dat2 = (uint)par;
                 i++;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 116u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
                 Marshal.StructureToPtr(dat2, regPrm[i].pBuffer, false);
 
                 i++;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 134u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
@@ -648,8 +648,8 @@ namespace MAWorks.Function.Model
 
                 ushort par1 = (ushort)in_Type;
                 int i = 0;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 16;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_WORD;
                 regPrm[i].Address = 118u + 50u * index;
                 regPrm[i].Number = 1;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(2);
@@ -657,8 +657,8 @@ namespace MAWorks.Function.Model
 
                 par1 = (ushort)in_Direction;
                 i++;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 16;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_WORD;
                 regPrm[i].Address = 119u + 50u * index;
                 regPrm[i].Number = 1;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(2);
@@ -667,8 +667,8 @@ namespace MAWorks.Function.Model
                 decimal par2 = in_Speed * (decimal)Math.Pow(10, 3);
                 uint dat2 = (uint)par2;
                 i++;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 120u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
@@ -677,8 +677,8 @@ namespace MAWorks.Function.Model
                 par2 = in_ASpeed * (decimal)Math.Pow(10, 3);
                 dat2 = (uint)par2;
                 i++;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 122u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
@@ -687,8 +687,8 @@ namespace MAWorks.Function.Model
                 par2 = in_CSpeed * (decimal)Math.Pow(10, 3);
                 dat2 = (uint)par2;
                 i++;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 124u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
@@ -697,8 +697,8 @@ namespace MAWorks.Function.Model
                 int par3 = (int)(in_Dist * (decimal)Math.Pow(10, 3));
                 int dat3 = (int)par3;
                 i++;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 126u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
@@ -775,8 +775,8 @@ namespace MAWorks.Function.Model
                 decimal par = in_Offset * (decimal)Math.Pow(10, 3);
                 int dat = (int)par;
                 int i = 0;
-                regPrm[i].Reg = 3;
-                regPrm[i].Type = 32;
+                regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
+                regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;
                 regPrm[i].Address = 114u + 50u * index;
                 regPrm[i].Number = 2;
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);

@@ -43,8 +43,8 @@ namespace MAWorks.Function.Model
                     arrySize = Marshal.SizeOf(new __MARGST_INAXIES());
                     /* 制御システム状態格納構造体(__MARGST_INAXIES)を構成しているメンバ全てを読取対象にする */
                     /* 1DatasetでLWord64ワードを読込む。(1バイトデータのため、構造体のサイズを指定して　変数のサイズ/2) */
-                    readList[i].Reg = 3; /*制御システム*/
-                    readList[i].Type = 16;
+                    readList[i].Reg = CRegisterDefine.REGTYPE_M; /*制御システム*/
+                    readList[i].Type = CRegisterDefine.DATATYPE_WORD;
                     readList[i].Address = 1200;
                     readList[i].Number = (UInt16)(arrySize / 2);
                     outValBuff[i].Size = (uint)arrySize;
@@ -110,8 +110,8 @@ namespace MAWorks.Function.Model
                     arrySize = Marshal.SizeOf(new __MARGST_INAXIS());
                     /* 制御システム状態格納構造体(__MARGST_INAXIS)を構成しているメンバ全てを読取対象にする */
                     /* 1DatasetでLWord64ワードを読込む。(1バイトデータのため、構造体のサイズを指定して　変数のサイズ/2) */
-                    readList[i].Reg = 3; /*制御システム*/
-                    readList[i].Type = 16;
+                    readList[i].Reg = CRegisterDefine.REGTYPE_M; /*制御システム*/
+                    readList[i].Type = CRegisterDefine.DATATYPE_WORD;
                     readList[i].Address = (1200 + (100 * (in_StationNo - 1)));
                     readList[i].Number = (UInt16)(arrySize / 2);
                     outValBuff[i].Size = (uint)arrySize;
@@ -202,8 +202,8 @@ namespace MAWorks.Function.Model
             {
                 for (i = 0; i < 64; i++)
                 {
-                    readList[i].Reg = 3; /*制御システム*/
-                    readList[i].Type = 16;
+                    readList[i].Reg = CRegisterDefine.REGTYPE_M; /*制御システム*/
+                    readList[i].Type = CRegisterDefine.DATATYPE_WORD;
                     readList[i].Address = (uint)(2740 + (10 * i));
                     readList[i].Number = 1;
                     outValBuff[i].Size = 2;
@@ -271,8 +271,8 @@ namespace MAWorks.Function.Model
             {
                 for (i = 0; i < 64; i++)
                 {
-                    readList[i].Reg = 3; /*制御システム*/
-                    readList[i].Type = 16;
+                    readList[i].Reg = CRegisterDefine.REGTYPE_M; /*制御システム*/
+                    readList[i].Type = CRegisterDefine.DATATYPE_WORD;
                     readList[i].Address = (uint)(2100 + (10 * i));
                     readList[i].Number = 1;
                     outValBuff[i].Size = 2;
@@ -343,8 +343,8 @@ namespace MAWorks.Function.Model
             {
                 int p = 0;
                 arrySize = Marshal.SizeOf(new __MARGST_OUTAXIS_PUBs());
-                readList[p].Reg = 3; /*制御システム*/
-                readList[p].Type = 16;
+                readList[p].Reg = CRegisterDefine.REGTYPE_M; /*制御システム*/
+                readList[p].Type = CRegisterDefine.DATATYPE_WORD;
                 readList[p].Address = 100;
                 readList[p].Number = (UInt16)(arrySize / 2);
                 outValBuff[p].Size = (uint)arrySize;
@@ -508,7 +508,7 @@ namespace MAWorks.Function.Model
                         readAdr = (uint)(servoUnitDef.StationNo - 1);
                        
                         /* 回転型 OR リニア型でなければ、最大速度の計算は行わない */
-                        MAWErrorCode errCode = (CFunctionManager.GetInstance()).RegisterReadWORD((UInt16)3, 1254 + (readAdr * 100), out motorType);
+                        MAWErrorCode errCode = CFunctionManager.GetInstance().RegisterReadWORD(CRegisterDefine.REGTYPE_M, 1254 + (readAdr * 100), out motorType);
                         if (errCode == MAWErrorCode.OK)
                         {
                             if (((servoUnitDef.MotorType == MotorTypes.Rotary) && (motorType == 0))
@@ -563,7 +563,7 @@ namespace MAWorks.Function.Model
             MAWErrorCode ret = MAWErrorCode.OK;
             try
             {
-                ret = CFunctionManager.GetInstance().RegisterWriteWORD((ushort)3, 6500, (UInt16)(in_IsOn ? 1 : 0));
+                ret = CFunctionManager.GetInstance().RegisterWriteWORD(CRegisterDefine.REGTYPE_M, 6500, (UInt16)(in_IsOn ? 1 : 0));
             }
             catch (Exception ex)
             {
@@ -603,12 +603,12 @@ namespace MAWorks.Function.Model
 
                 UInt16 bitmask = (UInt16)(~map);
                 /* 現在の状態を一旦OFF状態にする */
-                ret = CFunctionManager.GetInstance().RegisterWriteBit(3, 4001, 0, bitmask);
+                ret = CFunctionManager.GetInstance().RegisterWriteBit(CRegisterDefine.REGTYPE_M, 4001, 0, bitmask);
                 if (ret == MAWErrorCode.OK)
                 {
                     Thread.Sleep(100);
                     /* 要求ON */
-                    ret = CFunctionManager.GetInstance().RegisterWriteBit(3, 4001, map, bitmask);
+                    ret = CFunctionManager.GetInstance().RegisterWriteBit(CRegisterDefine.REGTYPE_M, 4001, map, bitmask);
                 }
             }
             catch (Exception ex)
@@ -647,7 +647,7 @@ namespace MAWorks.Function.Model
 
                 UInt16 bitmask = (UInt16)(~map);
                 UInt16 flag = (UInt16)(in_IsOn ? map : 0);
-                ret = CFunctionManager.GetInstance().RegisterWriteBit(3, 4001, flag, bitmask);
+                ret = CFunctionManager.GetInstance().RegisterWriteBit(CRegisterDefine.REGTYPE_M, 4001, flag, bitmask);
             }
             catch (Exception ex)
             {
@@ -688,7 +688,7 @@ namespace MAWorks.Function.Model
                         {
                             /* 現在の状態を取得 */
                             bool isSameFlgs;
-                            ret = CFunctionManager.GetInstance().RegisterReadBit(3, (uint)(1200 + (100 * idx)), 0, out isSameFlgs);
+                            ret = CFunctionManager.GetInstance().RegisterReadBit(CRegisterDefine.REGTYPE_M, (uint)(1200 + (100 * idx)), 0, out isSameFlgs);
                             if (ret != MAWErrorCode.OK || isSameFlgs == in_IsOn)
                             {
                                 return ret;
@@ -739,7 +739,7 @@ namespace MAWorks.Function.Model
                             }
                             map &= bitmask;
                             map |= flgh;
-                            ret = CFunctionManager.GetInstance().RegisterWriteWORD(3, (uint)(4201 + (8 * idx)), map);
+                            ret = CFunctionManager.GetInstance().RegisterWriteWORD(CRegisterDefine.REGTYPE_M, (uint)(4201 + (8 * idx)), map);
                             if (ret != MAWErrorCode.OK)
                             {
                                 return ret;
@@ -749,7 +749,7 @@ namespace MAWorks.Function.Model
 
                         map &= bitmask;
                         map |= flag;
-                        ret = CFunctionManager.GetInstance().RegisterWriteWORD(3, (uint)(4201 + (8 * idx)), map);
+                        ret = CFunctionManager.GetInstance().RegisterWriteWORD(CRegisterDefine.REGTYPE_M, (uint)(4201 + (8 * idx)), map);
                         if (ret == MAWErrorCode.OK)
                         {
                             /* 要求状態の変更に成功した場合 */

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using MAWorks.Data;
 using MAWorks.Function.Common;
+using MAWorks.Function.Define;
 using MAWorksProvider;
 
 namespace MAWorks.Function.Model
@@ -35,8 +36,8 @@ namespace MAWorks.Function.Model
                 index = 0;
 
                 size = Marshal.SizeOf(new __MARGST_OUTPROG_PUB());
-                blk[index].Reg = 3;
-                blk[index].Type = 32;		/* bit */
+                blk[index].Reg = CRegisterDefine.REGTYPE_M;
+                blk[index].Type = CRegisterDefine.DATATYPE_LONG;
                 blk[index].Address = 10;
                 blk[index].Number = (UInt16)(size / 2);
                 ans[index].Size = (UInt32)size;
@@ -44,8 +45,8 @@ namespace MAWorks.Function.Model
                 index++;
 
                 size = Marshal.SizeOf(new __MARGST_OUTAXIS_PUBs());
-                blk[index].Reg = 3;
-                blk[index].Type = 16;		/* word */
+                blk[index].Reg = CRegisterDefine.REGTYPE_M;
+                blk[index].Type = CRegisterDefine.DATATYPE_WORD;
                 blk[index].Address = 100;
                 blk[index].Number = (UInt16)(size / 2);
                 ans[index].Size = (UInt32)size;
@@ -53,8 +54,8 @@ namespace MAWorks.Function.Model
                 index++;
 
                 size = Marshal.SizeOf(new __MARGST_OUTPROG());
-                blk[index].Reg = 3;
-                blk[index].Type = 32;		/* bit */
+                blk[index].Reg = CRegisterDefine.REGTYPE_M;
+                blk[index].Type = CRegisterDefine.DATATYPE_LONG;
                 blk[index].Address = 4002;
                 blk[index].Number = (UInt16)(size / 2);
                 ans[index].Size = (UInt32)size;
@@ -62,8 +63,8 @@ namespace MAWorks.Function.Model
                 index++;
 
                 size = Marshal.SizeOf(new __MARGST_SETAXISs());
-                blk[index].Reg = 3;
-                blk[index].Type = 16;		/* word */
+                blk[index].Reg = CRegisterDefine.REGTYPE_M;
+                blk[index].Type = CRegisterDefine.DATATYPE_WORD;
                 blk[index].Address = 4100;
                 blk[index].Number = (UInt16)(size / 2);
                 ans[index].Size = (UInt32)size;
@@ -73,8 +74,8 @@ namespace MAWorks.Function.Model
                 {
                     index++;
                     size = Marshal.SizeOf(new UInt16());
-                    blk[index].Reg = 3;
-                    blk[index].Type = 16;		/* word */
+                    blk[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blk[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blk[index].Address = (UInt32)(4200 + (8 * i));
                     blk[index].Number = (UInt16)(size / 2);
                     ans[index].Size = (UInt32)size;
@@ -83,8 +84,8 @@ namespace MAWorks.Function.Model
 
                 index++;
                 size = Marshal.SizeOf(new __MARGST_TRANSPARAM());
-                blk[index].Reg = 3;
-                blk[index].Type = 32;		/* bit */
+                blk[index].Reg = CRegisterDefine.REGTYPE_M;
+                blk[index].Type = CRegisterDefine.DATATYPE_LONG;
                 blk[index].Address = 6000;
                 blk[index].Number = (UInt16)(size / 2);
                 ans[index].Size = (UInt32)size;
@@ -92,8 +93,8 @@ namespace MAWorks.Function.Model
 
                 index++;
                 size = Marshal.SizeOf(new __MARGST_CONNECTPORT());
-                blk[index].Reg = 3;
-                blk[index].Type = 16;		/* word */
+                blk[index].Reg = CRegisterDefine.REGTYPE_M;
+                blk[index].Type = CRegisterDefine.DATATYPE_WORD;
                 blk[index].Address = 6100;
                 blk[index].Number = (UInt16)(size / 2);
                 ans[index].Size = (UInt32)size;
@@ -101,8 +102,8 @@ namespace MAWorks.Function.Model
 
                 index++;
                 size = Marshal.SizeOf(new __MARGST_LOGICALSTATION());
-                blk[index].Reg = 3;
-                blk[index].Type = 16;		/* word */
+                blk[index].Reg = CRegisterDefine.REGTYPE_M;
+                blk[index].Type = CRegisterDefine.DATATYPE_WORD;
                 blk[index].Address = 7000;
                 blk[index].Number = (UInt16)(size / 2);
                 ans[index].Size = (UInt32)size;
@@ -110,8 +111,8 @@ namespace MAWorks.Function.Model
 
                 index++;
                 size = Marshal.SizeOf(new __MARGST_OUTSIGNALASSIGN());
-                blk[index].Reg = 3;
-                blk[index].Type = 16;		/* word */
+                blk[index].Reg = CRegisterDefine.REGTYPE_M;
+                blk[index].Type = CRegisterDefine.DATATYPE_WORD;
                 blk[index].Address = 7200;
                 blk[index].Number = (UInt16)(size / 2);
                 ans[index].Size = (UInt32)size;
@@ -119,8 +120,8 @@ namespace MAWorks.Function.Model
 
                 index++;
                 size = Marshal.SizeOf(new __MARGST_INSIGNALASSIGN());
-                blk[index].Reg = 3;
-                blk[index].Type = 16;		/* word */
+                blk[index].Reg = CRegisterDefine.REGTYPE_M;
+                blk[index].Type = CRegisterDefine.DATATYPE_WORD;
                 blk[index].Address = 7300;
                 blk[index].Number = (UInt16)(size / 2);
                 ans[index].Size = (UInt32)size;
@@ -128,8 +129,8 @@ namespace MAWorks.Function.Model
 
                 index++;
                 size = Marshal.SizeOf(new __MARGST_EVENTAXDATAs());
-                blk[index].Reg = 3;
-                blk[index].Type = 16;		/* word */
+                blk[index].Reg = CRegisterDefine.REGTYPE_M;
+                blk[index].Type = CRegisterDefine.DATATYPE_WORD;
                 blk[index].Address = 10000;
                 blk[index].Number = (UInt16)(size / 2);
                 ans[index].Size = (UInt32)size;
@@ -137,8 +138,8 @@ namespace MAWorks.Function.Model
 
                 index++;
                 size = Marshal.SizeOf(new __MARGST_EVENTOUTDATAs());
-                blk[index].Reg = 3;
-                blk[index].Type = 16;		/* word */
+                blk[index].Reg = CRegisterDefine.REGTYPE_M;
+                blk[index].Type = CRegisterDefine.DATATYPE_WORD;
                 blk[index].Address = 35600;
                 blk[index].Number = (UInt16)(size / 2);
                 ans[index].Size = (UInt32)size;
@@ -146,8 +147,8 @@ namespace MAWorks.Function.Model
 
                 index++;
                 size = Marshal.SizeOf(new __MARGST_EVENTINDATAs());
-                blk[index].Reg = 3;
-                blk[index].Type = 16;		/* word */
+                blk[index].Reg = CRegisterDefine.REGTYPE_M;
+                blk[index].Type = CRegisterDefine.DATATYPE_WORD;
                 blk[index].Address = 42000;
                 blk[index].Number = (UInt16)(size / 2);
                 ans[index].Size = (UInt32)size;
@@ -268,8 +269,8 @@ namespace MAWorks.Function.Model
                     index = 0;
 
                     size = Marshal.SizeOf(new __MARGST_OUTPROG_PUB());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 32;		/* bit */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_LONG;
                     blks[index].Address = 10;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -277,8 +278,8 @@ namespace MAWorks.Function.Model
                     index++;
 
                     size = Marshal.SizeOf(new __MARGST_OUTAXIS_PUBs());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 16;		/* word */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blks[index].Address = 100;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -286,8 +287,8 @@ namespace MAWorks.Function.Model
                     index++;
 
                     size = Marshal.SizeOf(new __MARGST_OUTPROG());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 32;		/* bit */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_LONG;
                     blks[index].Address = 4002;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -295,8 +296,8 @@ namespace MAWorks.Function.Model
                     index++;
 
                     size = Marshal.SizeOf(new __MARGST_SETAXISs());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 16;		/* word */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blks[index].Address = 4100;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -306,8 +307,8 @@ namespace MAWorks.Function.Model
                     {
                         index++;
                         size = Marshal.SizeOf(new UInt16());
-                        blks[index].Reg = 3;
-                        blks[index].Type = 16;		/* word */
+                        blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                        blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                         blks[index].Address = (UInt32)(4200 + (8 * i));
                         blks[index].Number = (UInt16)(size / 2);
                         blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -316,8 +317,8 @@ namespace MAWorks.Function.Model
 
                     index++;
                     size = Marshal.SizeOf(new __MARGST_CMDOUTs());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 16;		/* word */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blks[index].Address = 4264;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -325,8 +326,8 @@ namespace MAWorks.Function.Model
 
                     index++;
                     size = Marshal.SizeOf(new __MARGST_CMDINs());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 16;		/* word */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blks[index].Address = 4776;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -334,8 +335,8 @@ namespace MAWorks.Function.Model
 
                     index++;
                     size = Marshal.SizeOf(new __MARGST_TRANSPARAM());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 16;		/* word */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blks[index].Address = 6000;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -343,8 +344,8 @@ namespace MAWorks.Function.Model
 
                     index++;
                     size = Marshal.SizeOf(new __MARGST_CONNECTPORT());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 16;		/* word */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blks[index].Address = 6100;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -352,8 +353,8 @@ namespace MAWorks.Function.Model
 
                     index++;
                     size = Marshal.SizeOf(new __MARGST_LOGICALSTATION());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 16;		/* word */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blks[index].Address = 7000;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -361,8 +362,8 @@ namespace MAWorks.Function.Model
 
                     index++;
                     size = Marshal.SizeOf(new __MARGST_OUTSIGNALASSIGN());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 16;		/* word */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blks[index].Address = 7200;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -370,8 +371,8 @@ namespace MAWorks.Function.Model
 
                     index++;
                     size = Marshal.SizeOf(new __MARGST_INSIGNALASSIGN());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 16;		/* word */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blks[index].Address = 7300;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -379,8 +380,8 @@ namespace MAWorks.Function.Model
 
                     index++;
                     size = Marshal.SizeOf(new __MARGST_PROJECT());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 16;		/* word */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blks[index].Address = 9000;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -388,8 +389,8 @@ namespace MAWorks.Function.Model
 
                     index++;
                     size = Marshal.SizeOf(new __MARGST_EVENTAXDATAs());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 16;		/* word */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blks[index].Address = 10000;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -397,8 +398,8 @@ namespace MAWorks.Function.Model
 
                     index++;
                     size = Marshal.SizeOf(new __MARGST_EVENTOUTDATAs());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 16;		/* word */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blks[index].Address = 35600;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -406,8 +407,8 @@ namespace MAWorks.Function.Model
 
                     index++;
                     size = Marshal.SizeOf(new __MARGST_EVENTINDATAs());
-                    blks[index].Reg = 3;
-                    blks[index].Type = 16;		/* word */
+                    blks[index].Reg = CRegisterDefine.REGTYPE_M;
+                    blks[index].Type = CRegisterDefine.DATATYPE_WORD;
                     blks[index].Address = 42000;
                     blks[index].Number = (UInt16)(size / 2);
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);

@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 using MAWorksProvider;
 using MAWorks.Data;
 using MAWorks.Function.Common;
+using MAWorks.Function.Define;
 using MAWorks.Resources;
 
 using System.Net;
@@ -50,8 +51,8 @@ namespace MAWorks.Function.Model
 
                 iIndex = 0;
                 iParamSize = Marshal.SizeOf(out_Prm);
-                pRegList[iIndex].Reg = 3;
-                pRegList[iIndex].Type = 16;
+                pRegList[iIndex].Reg = CRegisterDefine.REGTYPE_M;
+                pRegList[iIndex].Type = CRegisterDefine.DATATYPE_WORD;
                 pRegList[iIndex].Address = (ushort)(100 + (50 * axisIdx));
                 pRegList[iIndex].Number = (ushort)(iParamSize / 2);
                 pAnsPrm[iIndex].Size = (ushort)iParamSize;
@@ -142,8 +143,8 @@ namespace MAWorks.Function.Model
 
                 index = 0;
                 size = Marshal.SizeOf(in_Prm);
-                pWBlk[index].Reg = 3;
-                pWBlk[index].Type = 16;
+                pWBlk[index].Reg = CRegisterDefine.REGTYPE_M;
+                pWBlk[index].Type = CRegisterDefine.DATATYPE_WORD;
                 pWBlk[index].Address = (ushort)(100 + (50 * axisIdx));
                 pWBlk[index].Number = (ushort)(size / 2);
                 pWBlk[index].pBuffer = Marshal.AllocCoTaskMem(size);
@@ -229,7 +230,7 @@ namespace MAWorks.Function.Model
                     {
                         setData = (UInt16)(setData | (UInt16)2);
                     }
-                    errorCode = CFunctionManager.GetInstance().RegisterWriteBit(3, (ushort)(4200 + (8 * indexAxis)), setData, mask);
+                    errorCode = CFunctionManager.GetInstance().RegisterWriteBit(CRegisterDefine.REGTYPE_M, (ushort)(4200 + (8 * indexAxis)), setData, mask);
                     if (errorCode != MAWErrorCode.OK)
                     {
                         break;
@@ -237,7 +238,7 @@ namespace MAWorks.Function.Model
 
                     //PSET遅延
                     wkData = axisUnitDef.PSetWidth * (decimal)(Math.Pow(10, 3));
-                    errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(3, (ushort)(128 + (50 * indexAxis)), (uint)wkData);
+                    errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(CRegisterDefine.REGTYPE_M, (ushort)(128 + (50 * indexAxis)), (uint)wkData);
                     if (errorCode != MAWErrorCode.OK)
                     {
                         break;
@@ -246,7 +247,7 @@ namespace MAWorks.Function.Model
 
                     //原点位置
                     wkData = axisUnitDef.StartPosition * (decimal)(Math.Pow(10, 3));
-                    errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(3, (ushort)(130 + (50 * indexAxis)), unchecked((uint)(int)wkData));
+                    errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(CRegisterDefine.REGTYPE_M, (ushort)(130 + (50 * indexAxis)), unchecked((uint)(int)wkData));
                     if (errorCode != MAWErrorCode.OK)
                     {
                         break;
@@ -254,7 +255,7 @@ namespace MAWorks.Function.Model
 
                     //原点速度
                     wkData = axisUnitDef.StartSpeed * (decimal)(Math.Pow(10, 3));
-                    errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(3, (ushort)(132 + (50 * indexAxis)), (uint)wkData);
+                    errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(CRegisterDefine.REGTYPE_M, (ushort)(132 + (50 * indexAxis)), (uint)wkData);
                     if (errorCode != MAWErrorCode.OK)
                     {
                         break;
@@ -284,7 +285,7 @@ namespace MAWorks.Function.Model
                 }
 
                 uint wkData = ((uint.Parse(inData[0]) << 24) | (uint.Parse(inData[1]) << 16) | (uint.Parse(inData[2]) << 8) | uint.Parse(inData[3]));
-                errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(3, 5518, wkData);
+                errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(CRegisterDefine.REGTYPE_M, 5518, wkData);
             }
             catch (Exception ex)
             {
@@ -327,7 +328,7 @@ namespace MAWorks.Function.Model
                 }
 
                 //保持線
-                errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(3, 12, (uint)wkData);
+                errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(CRegisterDefine.REGTYPE_M, 12, (uint)wkData);
 
             }
             catch (Exception ex)
@@ -361,7 +362,7 @@ namespace MAWorks.Function.Model
                 }
 
                 //繰り返し回数
-                errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(3, 10, wkData);
+                errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(CRegisterDefine.REGTYPE_M, 10, wkData);
 
             }
             catch (Exception ex)
@@ -393,7 +394,7 @@ namespace MAWorks.Function.Model
                 wkData = (uint)(projectData.ChartDef.ChartCycle * (decimal)(Math.Pow(10, 2)));
 
                 //チャート時間
-                errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(3, 4002, wkData);
+                errorCode = CFunctionManager.GetInstance().RegisterWriteLONG(CRegisterDefine.REGTYPE_M, 4002, wkData);
 
             }
             catch (Exception ex)
@@ -509,8 +510,8 @@ namespace MAWorks.Function.Model
                 for (int iIndex = 0; iIndex < axisCout; iIndex++)
                 {
                     
-                    pRRBlk[iIndex].Reg = 3;
-                    pRRBlk[iIndex].Type = 16;
+                    pRRBlk[iIndex].Reg = CRegisterDefine.REGTYPE_M;
+                    pRRBlk[iIndex].Type = CRegisterDefine.DATATYPE_WORD;
                     pRRBlk[iIndex].Address = (ushort)(1200 + (100 * iIndex));  // 軸状態レジスタ
                     pRRBlk[iIndex].Number = 1;
                     pRAns[iIndex].Size = (uint)(2 * pRRBlk[iIndex].Number);
@@ -593,8 +594,8 @@ namespace MAWorks.Function.Model
                         }
                         dAxisHost.Add(axisIdx, host);
 
-                        pWBlk[iIndex].Reg = 3;
-                        pWBlk[iIndex].Type = 16;
+                        pWBlk[iIndex].Reg = CRegisterDefine.REGTYPE_M;
+                        pWBlk[iIndex].Type = CRegisterDefine.DATATYPE_WORD;
                         pWBlk[iIndex].Address = (ushort)(4201 + (8 * axisIdx));
                         pWBlk[iIndex].Number = 1;
                         pWBlk[iIndex].pBuffer = Marshal.AllocCoTaskMem(2);

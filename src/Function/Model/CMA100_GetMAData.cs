@@ -120,7 +120,7 @@ namespace MAWorks.Function.Model
                     for (uint axis = 0; axis < 4; axis++)
                     {
                         ushort retval;
-                        err = CFunctionManager.GetInstance().RegisterReadWORD(3, 4201 + axis * 8, out retval);
+                        err = CFunctionManager.GetInstance().RegisterReadWORD(CRegisterDefine.REGTYPE_M, 4201 + axis * 8, out retval);
                         if (err != MAWErrorCode.OK)
                         {
                             break;
@@ -154,7 +154,7 @@ namespace MAWorks.Function.Model
                         uint axisNo = uint.Parse(in_SubKey[0]) - 1;
                         uint addr = 1256 + 100 * axisNo;
                         ushort data;
-                        MAWErrorCode err = CFunctionManager.GetInstance().RegisterReadWORD(3, addr, out data);
+                        MAWErrorCode err = CFunctionManager.GetInstance().RegisterReadWORD(CRegisterDefine.REGTYPE_M, addr, out data);
                         if (err == MAWErrorCode.OK)
                         {
                             rdt = GetMAData_WORD(data);
@@ -165,7 +165,7 @@ namespace MAWorks.Function.Model
                         uint axisNo = uint.Parse(in_SubKey[0]) - 1;
                         uint addr = 1253 + 100 * axisNo;
                         ushort data;
-                        MAWErrorCode err = CFunctionManager.GetInstance().RegisterReadWORD(3, addr, out data);
+                        MAWErrorCode err = CFunctionManager.GetInstance().RegisterReadWORD(CRegisterDefine.REGTYPE_M, addr, out data);
                         if (err == MAWErrorCode.OK)
                         {
                             rdt = GetMAData_WORD(data);
@@ -174,7 +174,7 @@ namespace MAWorks.Function.Model
                     else if (in_Id == GetMAIds.EtherCheck)
                     {
                         ushort data;
-                        MAWErrorCode err = CFunctionManager.GetInstance().RegisterReadWORD(3, 6500, out data);
+                        MAWErrorCode err = CFunctionManager.GetInstance().RegisterReadWORD(CRegisterDefine.REGTYPE_M, 6500, out data);
                         if (err == MAWErrorCode.OK)
                         {
                             rdt = GetMAData_WORD(data);
@@ -266,8 +266,8 @@ namespace MAWorks.Function.Model
                 // Model
                 i = 0;
                 j = Marshal.SizeOf(default(__MARGST_SYSTEM));
-                mrbk[i].Reg = 3;
-                mrbk[i].Type = 16;
+                mrbk[i].Reg = CRegisterDefine.REGTYPE_M;
+                mrbk[i].Type = CRegisterDefine.DATATYPE_WORD;
                 mrbk[i].Address = 5500;
                 mrbk[i].Number = (ushort)(j / 2);
                 mans[i].Size = (uint)(j);
@@ -340,8 +340,8 @@ namespace MAWorks.Function.Model
             {
                 // MA.Mode
                 i = 0;
-                mrbk[i].Reg = 3;
-                mrbk[i].Type = 16;
+                mrbk[i].Reg = CRegisterDefine.REGTYPE_M;
+                mrbk[i].Type = CRegisterDefine.DATATYPE_WORD;
                 mrbk[i].Address = 1000;
                 mrbk[i].Number = 1;
                 mans[i].Size = 2;   // ushort
@@ -349,8 +349,8 @@ namespace MAWorks.Function.Model
 
                 // Machine.Status
                 i++;
-                mrbk[i].Reg = 3;
-                mrbk[i].Type = 16;
+                mrbk[i].Reg = CRegisterDefine.REGTYPE_M;
+                mrbk[i].Type = CRegisterDefine.DATATYPE_WORD;
                 mrbk[i].Address = 1100;
                 mrbk[i].Number = 1;
                 mans[i].Size = 2;   // ushort
@@ -358,8 +358,8 @@ namespace MAWorks.Function.Model
 
                 // OverRide
                 i++;
-                mrbk[i].Reg = 3;
-                mrbk[i].Type = 16;
+                mrbk[i].Reg = CRegisterDefine.REGTYPE_M;
+                mrbk[i].Type = CRegisterDefine.DATATYPE_WORD;
                 mrbk[i].Address = 1101;
                 mrbk[i].Number = 1;
                 mans[i].Size = 2;   // ushort
@@ -440,8 +440,8 @@ namespace MAWorks.Function.Model
                 // 周辺IO通信
                 i = 0;
                 j = Marshal.SizeOf(default(__MARGST_ETHERNET_DIAG_STATUS));
-                mrbk[i].Reg = 3;
-                mrbk[i].Type = 16;
+                mrbk[i].Reg = CRegisterDefine.REGTYPE_M;
+                mrbk[i].Type = CRegisterDefine.DATATYPE_WORD;
                 mrbk[i].Address = 1010;
                 mrbk[i].Number = (ushort)(j / 2);
                 mans[i].Size = (uint)(j);
@@ -543,7 +543,7 @@ namespace MAWorks.Function.Model
             try
             {
                 ushort data;
-                MAWErrorCode err = CFunctionManager.GetInstance().RegisterReadWORD(3, 1001, out data);
+                MAWErrorCode err = CFunctionManager.GetInstance().RegisterReadWORD(CRegisterDefine.REGTYPE_M, 1001, out data);
                 if (err == MAWErrorCode.OK)
                 {
                     data = (ushort)(data & 0x3CFF);
