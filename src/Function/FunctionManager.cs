@@ -3880,7 +3880,7 @@ namespace MAWorks.Function
 
             try
             {
-                if (( MAPErrorCode ) 0 != CMAProvider.GetInstance( ).StartUpComminucationPlatform( in_Timeout ))
+                if (MAPErrorCode.OK != CMAProvider.GetInstance( ).StartUpComminucationPlatform( in_Timeout ))
                 {// Timeout
                     ret = MAWErrorCode.ERR_TMOUT_CMSVR_STUP;
                 }
@@ -4810,7 +4810,7 @@ namespace MAWorks.Function
                         MAPErrorCode val = CMAProvider.GetInstance( ).RegisterRead( ref Req, ref Ans );
 
                         ret = MAWErrorCode.OK;
-                        if (( MAPErrorCode ) 0 != val)
+                        if (MAPErrorCode.OK != val)
                         {
                             // エラー処理で MAWErrorCode.ERR_REGREAD_FAIL
                             ret = MAWErrorCode.ERR_REGREAD_FAIL;
@@ -5036,7 +5036,7 @@ namespace MAWorks.Function
                         MAPErrorCode val = CMAProvider.GetInstance( ).RegisterWrite( ref Req, ref Ans );
 
                         ret = MAWErrorCode.OK;
-                        if (( MAPErrorCode ) 0 != val)
+                        if (MAPErrorCode.OK != val)
                         {
                             // エラー処理で MAWErrorCode.ERR_REGWRITE_FAIL
                             ret = MAWErrorCode.ERR_REGWRITE_FAIL;

@@ -33,9 +33,9 @@ namespace MAWorks.Function.Model
                 }
                 else
                 {
-                    in_Prm.OutAxis_Pub = new __MARGST_OUTAXIS_PUB[4];
+                    in_Prm.OutAxis_Pub = new __MARGST_OUTAXIS_PUB[_Define.SAMPLE_SERVO_MAX];
 
-                    for (int t = 0; t < 4; t++)
+                    for (int t = 0; t < _Define.SAMPLE_SERVO_MAX; t++)
                     {
                         in_Prm.OutAxis_Pub[t].reserve = new ushort[14];
                     }
@@ -193,7 +193,7 @@ namespace MAWorks.Function.Model
                 }
                 else
                 {
-                    in_Prm.AxisFunc = new ushort[4];
+                    in_Prm.AxisFunc = new ushort[_Define.SAMPLE_SERVO_MAX];
                     foreach (CUnitDefBase w_UnitDefBase in w_ProjectData.ChartDef.UnitDefList)
                     {
                         CServoUnitDef w_ServoUnitDef = w_UnitDefBase as CServoUnitDef;
@@ -203,11 +203,11 @@ namespace MAWorks.Function.Model
                             ushort w_Value = 0;
                             if (w_ServoUnitDef.MotorType == MotorTypes.Linear)
                             {
-                                w_Value = 1;
+                                w_Value = _Define.AFUNC_MLINEAR;
                             }
                             if (w_ServoUnitDef.OTSetting == OTSettings.Disable)
                             {
-                                w_Value |= 0x2;
+                                w_Value |= _Define.AFUNC_OTDISABLE;
                             }
                             in_Prm.AxisFunc[w_Index] = w_Value;
                         }
@@ -404,9 +404,9 @@ namespace MAWorks.Function.Model
                 }
                 else
                 {
-                    in_Prm.LogicalAxis = new ushort[8];
-                    in_Prm.LogicalOutPoint = new ushort[64];
-                    in_Prm.LogicalInPoint = new ushort[64];
+                    in_Prm.LogicalAxis = new ushort[_Define.SERVO_ST_MAX];
+                    in_Prm.LogicalOutPoint = new ushort[_Define.IO_POINT_MAX];
+                    in_Prm.LogicalInPoint = new ushort[_Define.IO_POINT_MAX];
 
                     foreach (CUnitDefBase w_UnitDefBase in w_ProjectData.ChartDef.UnitDefList)
                     {
@@ -425,7 +425,7 @@ namespace MAWorks.Function.Model
                             w_Value |= (ushort)((w_BindInfo.SignalNo - 1) << 8);
                             if (w_BindInfo.ModuleId == "IOU_SERVO")
                             {
-                                w_Value |= (ushort)(1 << 15);
+                                w_Value |= _Define.SERVOIO_ENABLE;
                             }
                             in_Prm.LogicalOutPoint[w_Index++] = w_Value;
                         }
@@ -439,7 +439,7 @@ namespace MAWorks.Function.Model
                             w_Value |= (ushort)((w_BindInfo.SignalNo - 1) << 8);
                             if (w_BindInfo.ModuleId == "IOU_SERVO")
                             {
-                                w_Value |= (ushort)(1 << 15);
+                                w_Value |= _Define.SERVOIO_ENABLE;
                             }
                             in_Prm.LogicalInPoint[w_Index++] = w_Value;
                         }
@@ -474,7 +474,7 @@ namespace MAWorks.Function.Model
                 }
                 else
                 {
-                    in_Prm.AssignPoint = new ushort[64];
+                    in_Prm.AssignPoint = new ushort[_Define.IO_POINT_MAX];
                     int i = 0;
                     foreach (CBindInfo w_BindInfo in w_ProjectData.ChartDef.OutputSignalBindList)
                     {
@@ -545,7 +545,7 @@ namespace MAWorks.Function.Model
                 }
                 else
                 {
-                    in_Prm.AssignPoint = new ushort[64];
+                    in_Prm.AssignPoint = new ushort[_Define.IO_POINT_MAX];
                     int i = 0;
                     foreach (CBindInfo w_BindInfo in w_ProjectData.ChartDef.InputSignalBindList)
                     {
@@ -663,8 +663,8 @@ namespace MAWorks.Function.Model
                 }
                 else
                 {
-                    in_Prm.EventAxData = new __MARGST_EVENTAXDATA[400];
-                    for (int i = 0; i < 400; i++)
+                    in_Prm.EventAxData = new __MARGST_EVENTAXDATA[_Define.EVENT_MAX];
+                    for (int i = 0; i < _Define.EVENT_MAX; i++)
                     {
                         in_Prm.EventAxData[i].reserve = new ushort[44];
                     }

@@ -70,7 +70,7 @@ namespace MAWorks.Function.Model
                 ans[index].Size = (UInt32)size;
                 ans[index].pBuffer = Marshal.AllocCoTaskMem((Int32)ans[index].Size);
 
-                for (Int32 i = 0; i < 4; i++)
+                for (Int32 i = 0; i < _Define.SAMPLE_SERVO_MAX; i++)
                 {
                     index++;
                     size = Marshal.SizeOf(new UInt16());
@@ -181,8 +181,8 @@ namespace MAWorks.Function.Model
                     index++;
 
                     in_ma.SetAxes = (__MARGST_SETAXISs)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.SetAxes.GetType());
-                    in_ma.AxisFuncs.AxisFunc = new UInt16[4];
-                    for (Int32 i = 0; i < 4; i++)
+                    in_ma.AxisFuncs.AxisFunc = new UInt16[_Define.SAMPLE_SERVO_MAX];
+                    for (Int32 i = 0; i < _Define.SAMPLE_SERVO_MAX; i++)
                     {
                         index++;
                         in_ma.AxisFuncs.AxisFunc[i] = (UInt16)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.AxisFuncs.AxisFunc[i].GetType());
@@ -303,7 +303,7 @@ namespace MAWorks.Function.Model
                     blks[index].pBuffer = Marshal.AllocCoTaskMem(size);
                     Marshal.StructureToPtr(prm.SetAxes, blks[index].pBuffer, false);
 
-                    for (Int32 i = 0; i < 4; i++)
+                    for (Int32 i = 0; i < _Define.SAMPLE_SERVO_MAX; i++)
                     {
                         index++;
                         size = Marshal.SizeOf(new UInt16());

@@ -202,8 +202,8 @@ namespace MAWorks.Function.Model
                 }
 
                 decimal wkData;
-                UInt16 data = 1;
-                data = (UInt16)(data | (UInt16)2);
+                UInt16 data = _Define.AFUNC_MLINEAR;
+                data = (UInt16)(data | _Define.AFUNC_OTDISABLE);
                 UInt16 mask = (UInt16)~data;
 
                 foreach (CUnitDefBase unitDefBase in projectData.ChartDef.UnitDefList)
@@ -223,12 +223,12 @@ namespace MAWorks.Function.Model
                     // setOT設定
                     if (axisUnitDef.MotorType == MAWorks.Data.MotorTypes.Linear)
                     {
-                        setData = (UInt16)(setData | (UInt16)1);
+                        setData = (UInt16)(setData | _Define.AFUNC_MLINEAR);
                     }
 
                     if (axisUnitDef.OTSetting == OTSettings.Disable)
                     {
-                        setData = (UInt16)(setData | (UInt16)2);
+                        setData = (UInt16)(setData | _Define.AFUNC_OTDISABLE);
                     }
                     errorCode = CFunctionManager.GetInstance().RegisterWriteBit(CRegisterDefine.REGTYPE_M, (ushort)(4200 + (8 * indexAxis)), setData, mask);
                     if (errorCode != MAWErrorCode.OK)
