@@ -2829,7 +2829,7 @@ namespace MAWorks.Function
                 // SigmaWinPLus
                 if ("Launcher_SigmaW" == in_LauncherId)
                 {
-                    str = IsExistSigmaWinPlus( );
+                    str = GetSigmaWinPlusPath( );
                 }
                 // マニュアル
                 else if ("Launcher_Manual" == in_LauncherId)
@@ -2926,7 +2926,7 @@ namespace MAWorks.Function
         ///     現在使用可能なSigmaWinPlusインストール先のパスを取得
         /// </summary>
         /// <returns></returns>
-        public String IsExistSigmaWinPlus( )
+        public String GetSigmaWinPlusPath( )
         {
             String ret = "";
 
@@ -3786,15 +3786,15 @@ namespace MAWorks.Function
         {
             MAWErrorCode ret = MAWErrorCode.OK;
 
-            decimal DataStatus = 0;
-            decimal ScyWaitTime = 0;
+            decimal dcTimeLine = 0;
+            decimal dcTimeReal = 0;
 
             try
             {
                 // モデルに従い転送処理を実行する
                 if ("MD_MA100" == ModelId)
                 {
-                    ret = CMA100.GetInstance( ).IsConnectedMA( out DataStatus, out ScyWaitTime );
+                    ret = CMA100.GetInstance( ).IsConnectedMA( out dcTimeLine, out dcTimeReal );
                     if (ret == MAWErrorCode.OK)
                     {
                         // CPUからとれている場合
@@ -3802,7 +3802,7 @@ namespace MAWorks.Function
                         {
                             // ここで保護されているスレッドから外部スレッドを実行
                             GetInstance().Dispatcher.BeginInvoke(GetInstance().CurrentValue,
-                                                                    new object[] { DataStatus, ScyWaitTime });
+                                                                    new object[] { dcTimeLine, dcTimeReal });
                         }
                     }
                 }

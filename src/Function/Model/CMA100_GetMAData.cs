@@ -35,15 +35,15 @@ namespace MAWorks.Function.Model
                             }
                             else
                             {
-                                DataTable MargetReadRequest = _Monitor_EncoderType[0].Copy();
+                                DataTable MergedTable = _Monitor_EncoderType[0].Copy();
                                 for (int i = 1; i < 4; i++)
                                 {
                                     foreach (DataRow row in _Monitor_EncoderType[i].Rows)
                                     {
-                                        MargetReadRequest.ImportRow(row);
+                                        MergedTable.ImportRow(row);
                                     }
                                 }
-                                rdt = MargetReadRequest;
+                                rdt = MergedTable;
                             }
                         }
                         break;
@@ -70,15 +70,15 @@ namespace MAWorks.Function.Model
                             }
                             else
                             {
-                                DataTable MargetReadRequest = _Monitor_AxisStatus[0].Copy();
+                                DataTable MergedTable = _Monitor_AxisStatus[0].Copy();
                                 for (int i = 1; i < 4; i++)
                                 {
                                     foreach (DataRow row in _Monitor_AxisStatus[i].Rows)
                                     {
-                                        MargetReadRequest.ImportRow(row);
+                                        MergedTable.ImportRow(row);
                                     }
                                 }
-                                rdt = MargetReadRequest;
+                                rdt = MergedTable;
                             }
                         }
                         break;

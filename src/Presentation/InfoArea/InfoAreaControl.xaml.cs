@@ -394,7 +394,7 @@ namespace MAWorks.Presentation.InfoArea {
             try {
                 bool isUpdate = false;
                 DataTable dt = null;
-                DataTable dtFround = (DataTable)uiAlarmTabContentControl.uiAlarmGrid.DataContext;
+                DataTable dtShown = (DataTable)uiAlarmTabContentControl.uiAlarmGrid.DataContext;
 
                 //---------------------
                 // 画面表示制御
@@ -404,7 +404,7 @@ namespace MAWorks.Presentation.InfoArea {
                 if (!isAlarm && !isWarning) {
                     // アラーム／ワーニングなしの場合
                     // アラーム・ワーニング一覧非表示
-                    if (dtFround != null) {
+                    if (dtShown != null) {
                         isUpdate = true;
                     }
                     // アラーム／ワーニングありの場合
@@ -417,7 +417,7 @@ namespace MAWorks.Presentation.InfoArea {
 
                     // アラーム／ワーニングありでデータが取得できなかったらデータなしにする
                     if (dt == null || dt.Rows.Count <= 0) {
-                        if (dtFround != null) {
+                        if (dtShown != null) {
                             isUpdate = true;
                         }
                         // アラーム／ワーニングありでデータが取得できたら表示
@@ -428,9 +428,9 @@ namespace MAWorks.Presentation.InfoArea {
                             row["NO"] = ++count;
                         }
 
-                        if (dtFround == null) {
+                        if (dtShown == null) {
                             isUpdate = true;
-                        } else if (!dtFround.AsEnumerable().SequenceEqual(dt.AsEnumerable(), DataRowComparer.Default)) {
+                        } else if (!dtShown.AsEnumerable().SequenceEqual(dt.AsEnumerable(), DataRowComparer.Default)) {
                             isUpdate = true;
                         }
                     }
@@ -453,7 +453,7 @@ namespace MAWorks.Presentation.InfoArea {
                 bool isUpdate = false;
                 DataTable dt = null;
                 DataTable dtFormal = null;
-                DataTable dtFround = (DataTable)uiAxstsTabContentControl.uiAxstsGrid.DataContext;
+                DataTable dtShown = (DataTable)uiAxstsTabContentControl.uiAxstsGrid.DataContext;
 
                 // モニター定義よりAxis Status情報取得
                 dt = CFunctionManager.GetInstance().GetMonitorData(GetMonitorIds.AxisStatus, null);
@@ -462,14 +462,14 @@ namespace MAWorks.Presentation.InfoArea {
                 dtFormal = FormalizeAxisStatus(dt);
 
                 if (dtFormal == null || dtFormal.Rows.Count <= 0) {
-                    if (dtFround != null) {
+                    if (dtShown != null) {
                         isUpdate = true;
                     }
 
-                } else if (dtFround == null) {
+                } else if (dtShown == null) {
                     isUpdate = true;
 
-                } else if (!dtFround.AsEnumerable().SequenceEqual(dtFormal.AsEnumerable(), DataRowComparer.Default)) {
+                } else if (!dtShown.AsEnumerable().SequenceEqual(dtFormal.AsEnumerable(), DataRowComparer.Default)) {
                     isUpdate = true;
                 }
 
@@ -684,7 +684,7 @@ namespace MAWorks.Presentation.InfoArea {
                 bool isUpdate = false;
                 DataTable dt = null;
                 DataTable dtFormal = null;
-                DataTable dtFround = (DataTable)uiInstsTabContentControl.uiInstsGrid.DataContext;
+                DataTable dtShown = (DataTable)uiInstsTabContentControl.uiInstsGrid.DataContext;
 
                 // モニター定義よりInput Status情報取得
                 dt = CFunctionManager.GetInstance().GetMonitorData(GetMonitorIds.InputStatus, null);
@@ -694,14 +694,14 @@ namespace MAWorks.Presentation.InfoArea {
                 dtFormal = FormalizeSignalStatus(dt, this.ChartDef.InputSignalBindList, colnum);
 
                 if (dtFormal == null || dtFormal.Rows.Count <= 0) {
-                    if (dtFround != null) {
+                    if (dtShown != null) {
                         isUpdate = true;
                     }
 
-                } else if (dtFround == null) {
+                } else if (dtShown == null) {
                     isUpdate = true;
 
-                } else if (!dtFround.AsEnumerable().SequenceEqual(dtFormal.AsEnumerable(), DataRowComparer.Default)) {
+                } else if (!dtShown.AsEnumerable().SequenceEqual(dtFormal.AsEnumerable(), DataRowComparer.Default)) {
                     isUpdate = true;
                 }
                 if (isUpdate) {
@@ -722,7 +722,7 @@ namespace MAWorks.Presentation.InfoArea {
                 bool isUpdate = false;
                 DataTable dt = null;
                 DataTable dtFormal = null;
-                DataTable dtFround = (DataTable)uiOutstsTabContentControl.uiOutstsGrid.DataContext;
+                DataTable dtShown = (DataTable)uiOutstsTabContentControl.uiOutstsGrid.DataContext;
 
                 // モニター定義よりOutput Status情報取得
                 dt = CFunctionManager.GetInstance().GetMonitorData(GetMonitorIds.OutputStatus, null);
@@ -732,14 +732,14 @@ namespace MAWorks.Presentation.InfoArea {
                 dtFormal = FormalizeSignalStatus(dt, this.ChartDef.OutputSignalBindList, colnum);
 
                 if (dtFormal == null || dtFormal.Rows.Count <= 0) {
-                    if (dtFround != null) {
+                    if (dtShown != null) {
                         isUpdate = true;
                     }
 
-                } else if (dtFround == null) {
+                } else if (dtShown == null) {
                     isUpdate = true;
 
-                } else if (!dtFround.AsEnumerable().SequenceEqual(dtFormal.AsEnumerable(), DataRowComparer.Default)) {
+                } else if (!dtShown.AsEnumerable().SequenceEqual(dtFormal.AsEnumerable(), DataRowComparer.Default)) {
                     isUpdate = true;
                 }
                 if (isUpdate) {
@@ -871,20 +871,20 @@ namespace MAWorks.Presentation.InfoArea {
             try {
                 bool isUpdate = false;
                 DataTable dt = null;
-                DataTable dtFround = (DataTable)uiCmstsTabContentControl.uiCmstsGrid.DataContext;
+                DataTable dtShown = (DataTable)uiCmstsTabContentControl.uiCmstsGrid.DataContext;
 
                 // モニター定義よりEthernet Diag情報取得
                 dt = CFunctionManager.GetInstance().GetMonitorData(GetMonitorIds.EthernetDiag, null);
 
                 if (dt == null || dt.Rows.Count <= 0) {
-                    if (dtFround != null) {
+                    if (dtShown != null) {
                         isUpdate = true;
                     }
 
-                } else if (dtFround == null) {
+                } else if (dtShown == null) {
                     isUpdate = true;
 
-                } else if (!dtFround.AsEnumerable().SequenceEqual(dt.AsEnumerable(), DataRowComparer.Default)) {
+                } else if (!dtShown.AsEnumerable().SequenceEqual(dt.AsEnumerable(), DataRowComparer.Default)) {
                     isUpdate = true;
                 }
                 if (isUpdate) {
