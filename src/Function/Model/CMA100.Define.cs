@@ -584,7 +584,7 @@ namespace MAWorks.Function.Model
         指令変数を更新する
         */
         /******************************************************************************************/
-        private MAWErrorCode Get_MARGST_EVENTOUTDATAs(ref __MARGST_EVENTOUTDATAs in_Prm)
+        private MAWErrorCode Get_MARGST_EVENTOUTDATAs(ref __MARGST_EVENTOUTDATAs ref_Prm)
         {
             MAWErrorCode ret = MAWErrorCode.OK;
             CProjectData prjData = CData.GetInstance().ProjectData;
@@ -598,10 +598,10 @@ namespace MAWorks.Function.Model
                 else
                 {
                     // 出力部手出し変数を作成
-                    in_Prm.EventOutData = new __MARGST_EVENTOUTDATA[_Define.EVENT_MAX];
+                    ref_Prm.EventOutData = new __MARGST_EVENTOUTDATA[_Define.EVENT_MAX];
                     for (int index = 0; index < _Define.EVENT_MAX; index++)
                     {
-                        in_Prm.EventOutData[index].reserve = new ushort[7];
+                        ref_Prm.EventOutData[index].reserve = new ushort[7];
                     }
 
                     Int32 iLogicalIndex = 0;
@@ -615,25 +615,25 @@ namespace MAWorks.Function.Model
                                 {
                                     iLogicalIndex = drvData.wk_EventIndex;
 
-                                    in_Prm.EventOutData[iLogicalIndex].EventResistTime =
+                                    ref_Prm.EventOutData[iLogicalIndex].EventResistTime =
                                         (uint)(drvData.StartTime * (decimal)Math.Pow(10, 2));
 
-                                    in_Prm.EventOutData[iLogicalIndex].TimeoutTime =
+                                    ref_Prm.EventOutData[iLogicalIndex].TimeoutTime =
                                         (uint)(prjData.ChartDef.CommandTimeOut * (decimal)Math.Pow(10, 2));
 
                                     if (!drvData.wk_IsON)
                                     {
-                                        in_Prm.EventOutData[iLogicalIndex].OutType = 0;//out
+                                        ref_Prm.EventOutData[iLogicalIndex].OutType = 0;//out
                                     }
                                     else
                                     {
-                                        in_Prm.EventOutData[iLogicalIndex].OutType = 1;//in
+                                        ref_Prm.EventOutData[iLogicalIndex].OutType = 1;//in
                                     }
 
-                                    in_Prm.EventOutData[iLogicalIndex].TrigSigType = 0;
-                                    in_Prm.EventOutData[iLogicalIndex].TrigSigNo = ushort.MaxValue;//none
-                                    in_Prm.EventOutData[iLogicalIndex].TrigEventNum = 0;
-                                    in_Prm.EventOutData[iLogicalIndex].DelayTime = 0;
+                                    ref_Prm.EventOutData[iLogicalIndex].TrigSigType = 0;
+                                    ref_Prm.EventOutData[iLogicalIndex].TrigSigNo = ushort.MaxValue;//none
+                                    ref_Prm.EventOutData[iLogicalIndex].TrigEventNum = 0;
+                                    ref_Prm.EventOutData[iLogicalIndex].DelayTime = 0;
 
 
                                     if (drvData.LinkSrcData != null &&
@@ -647,13 +647,13 @@ namespace MAWorks.Function.Model
                                             switch (SrcUnitDefBase.UnitType)
                                             {
                                                 case UnitTypes.ServoUnit:
-                                                    in_Prm.EventOutData[iLogicalIndex].TrigSigType = 0;
-                                                    in_Prm.EventOutData[iLogicalIndex].TrigSigNo = 
+                                                    ref_Prm.EventOutData[iLogicalIndex].TrigSigType = 0;
+                                                    ref_Prm.EventOutData[iLogicalIndex].TrigSigNo = 
                                                         (ushort)(SrcUnitDefBase.wk_LogicalIndex + 1);
                                                     break;
                                                 case UnitTypes.InputUnit:
-                                                    in_Prm.EventOutData[iLogicalIndex].TrigSigType = 1;
-                                                    in_Prm.EventOutData[iLogicalIndex].TrigSigNo = 
+                                                    ref_Prm.EventOutData[iLogicalIndex].TrigSigType = 1;
+                                                    ref_Prm.EventOutData[iLogicalIndex].TrigSigNo = 
                                                         (ushort)(SrcUnitDefBase.wk_LogicalIndex);
                                                     break;
                                             }
@@ -663,12 +663,12 @@ namespace MAWorks.Function.Model
                                                     CDriveDataBase.GetDriveData(chartPage.DriveList, drvData.LinkSrcData.StartTime);
                                                 if (DrvData != null)
                                                 {
-                                                    in_Prm.EventOutData[iLogicalIndex].TrigEventNum = 
+                                                    ref_Prm.EventOutData[iLogicalIndex].TrigEventNum = 
                                                         (ushort)(DrvData.wk_EventIndex + 1);
-                                                    in_Prm.EventOutData[iLogicalIndex].DelayTime = 
+                                                    ref_Prm.EventOutData[iLogicalIndex].DelayTime = 
                                                         (ushort)((drvData.StartTime - DrvData.EndTime) * (decimal)Math.Pow(10, 2));
-                                                    in_Prm.EventOutData[iLogicalIndex].EventResistTime -= 
-                                                        in_Prm.EventOutData[iLogicalIndex].DelayTime;
+                                                    ref_Prm.EventOutData[iLogicalIndex].EventResistTime -= 
+                                                        ref_Prm.EventOutData[iLogicalIndex].DelayTime;
                                                     break;
                                                 }
                                             }
@@ -696,7 +696,7 @@ namespace MAWorks.Function.Model
         指令変数を更新する
         */
         /******************************************************************************************/
-        private MAWErrorCode Get_MARGST_EVENTINDATAs(ref __MARGST_EVENTINDATAs in_Prm)
+        private MAWErrorCode Get_MARGST_EVENTINDATAs(ref __MARGST_EVENTINDATAs ref_Prm)
         {
             MAWErrorCode ret = MAWErrorCode.OK;
             CProjectData prjData = CData.GetInstance().ProjectData;
@@ -710,10 +710,10 @@ namespace MAWorks.Function.Model
                 else
                 {
                     // 出力部手出し変数を作成
-                    in_Prm.EventInData = new __MARGST_EVENTINDATA[_Define.EVENT_MAX];
+                    ref_Prm.EventInData = new __MARGST_EVENTINDATA[_Define.EVENT_MAX];
                     for (int index = 0; index < _Define.EVENT_MAX; index++)
                     {
-                        in_Prm.EventInData[index].reserve = new ushort[11];
+                        ref_Prm.EventInData[index].reserve = new ushort[11];
                     }
 
                     Int32 iLogicalIndex = 0;
@@ -727,23 +727,23 @@ namespace MAWorks.Function.Model
                                 {
                                     iLogicalIndex = drvData.wk_EventIndex;
 
-                                    in_Prm.EventInData[iLogicalIndex].EventResistTime =
+                                    ref_Prm.EventInData[iLogicalIndex].EventResistTime =
                                         (uint)(drvData.StartTime * (decimal)Math.Pow(10, 2));
 
-                                    in_Prm.EventInData[iLogicalIndex].TimeoutTime =
+                                    ref_Prm.EventInData[iLogicalIndex].TimeoutTime =
                                         (uint)(prjData.ChartDef.CommandTimeOut * (decimal)Math.Pow(10, 2));
 
-                                    in_Prm.EventInData[iLogicalIndex].EventType = 0;
+                                    ref_Prm.EventInData[iLogicalIndex].EventType = 0;
                                     if (drvData.LinkDstDataList.Count > 0)
                                     {
 
                                         if (!drvData.wk_IsON)
                                         {
-                                            in_Prm.EventInData[iLogicalIndex].EventType = 2;
+                                            ref_Prm.EventInData[iLogicalIndex].EventType = 2;
                                         }
                                         else
                                         {
-                                            in_Prm.EventInData[iLogicalIndex].EventType = 1;
+                                            ref_Prm.EventInData[iLogicalIndex].EventType = 1;
                                         }
                                     }
                                 }
@@ -767,7 +767,7 @@ namespace MAWorks.Function.Model
         指令変数を更新する
         */
         /******************************************************************************************/
-        private MAWErrorCode Get_MARGST_CMDOUTs(ref __MARGST_CMDOUTs in_Prm)
+        private MAWErrorCode Get_MARGST_CMDOUTs(ref __MARGST_CMDOUTs ref_Prm)
         {
             MAWErrorCode ret = MAWErrorCode.OK;
             CProjectData prjData = CData.GetInstance().ProjectData;
@@ -781,10 +781,10 @@ namespace MAWorks.Function.Model
                 else
                 {
                     // 出力部手出し変数を作成
-                    in_Prm.CmdOut = new __MARGST_CMDOUT[_Define.IO_POINT_MAX];
+                    ref_Prm.CmdOut = new __MARGST_CMDOUT[_Define.IO_POINT_MAX];
                     for (int index = 0; index < _Define.IO_POINT_MAX; index++)
                     {
-                        in_Prm.CmdOut[index].reserve = new ushort[6];
+                        ref_Prm.CmdOut[index].reserve = new ushort[6];
                     }
 
                     Int32 iLogicalIndex = 0;
@@ -793,16 +793,16 @@ namespace MAWorks.Function.Model
                         if (unitDefBase as COutputUnitDef != null)
                         {
                             iLogicalIndex = ((COutputUnitDef)unitDefBase).wk_LogicalIndex;
-                            in_Prm.CmdOut[iLogicalIndex].EventCount = 0;
+                            ref_Prm.CmdOut[iLogicalIndex].EventCount = 0;
                             foreach (CChartPageData chartPageData in ((COutputUnitDef)unitDefBase).ChartPageList)
                             {
                                 foreach (CSignalData drvData in chartPageData.DriveList)
                                 {
-                                    if (in_Prm.CmdOut[iLogicalIndex].EventCount == 0)
+                                    if (ref_Prm.CmdOut[iLogicalIndex].EventCount == 0)
                                     {
-                                        in_Prm.CmdOut[iLogicalIndex].StartEventNo = (ushort)drvData.wk_EventIndex;
+                                        ref_Prm.CmdOut[iLogicalIndex].StartEventNo = (ushort)drvData.wk_EventIndex;
                                     }
-                                    in_Prm.CmdOut[iLogicalIndex].EventCount++;
+                                    ref_Prm.CmdOut[iLogicalIndex].EventCount++;
                                 }
                             }
                         }
@@ -824,7 +824,7 @@ namespace MAWorks.Function.Model
         指令変数を更新する
         */
         /******************************************************************************************/
-        private MAWErrorCode Get_MARGST_CMDINs(ref __MARGST_CMDINs in_Prm)
+        private MAWErrorCode Get_MARGST_CMDINs(ref __MARGST_CMDINs ref_Prm)
         {
             MAWErrorCode ret = MAWErrorCode.OK;
             CProjectData prjData = CData.GetInstance().ProjectData;
@@ -838,10 +838,10 @@ namespace MAWorks.Function.Model
                 else
                 {
                     // 出力部手出し変数を作成
-                    in_Prm.CmdIn = new __MARGST_CMDIN[_Define.IO_POINT_MAX];
+                    ref_Prm.CmdIn = new __MARGST_CMDIN[_Define.IO_POINT_MAX];
                     for (int index = 0; index < _Define.IO_POINT_MAX; index++)
                     {
-                        in_Prm.CmdIn[index].reserve = new ushort[6];
+                        ref_Prm.CmdIn[index].reserve = new ushort[6];
                     }
 
                     Int32 iLogicalIndex = 0;
@@ -850,16 +850,16 @@ namespace MAWorks.Function.Model
                         if (unitDefBase as CInputUnitDef != null)
                         {
                             iLogicalIndex = ((CInputUnitDef)unitDefBase).wk_LogicalIndex;
-                            in_Prm.CmdIn[iLogicalIndex].EventCount = 0;
+                            ref_Prm.CmdIn[iLogicalIndex].EventCount = 0;
                             foreach (CChartPageData chartPageData in ((CInputUnitDef)unitDefBase).ChartPageList)
                             {
                                 foreach (CSignalData drvData in chartPageData.DriveList)
                                 {
-                                    if (in_Prm.CmdIn[iLogicalIndex].EventCount == 0)
+                                    if (ref_Prm.CmdIn[iLogicalIndex].EventCount == 0)
                                     {
-                                        in_Prm.CmdIn[iLogicalIndex].StartEventNo = (ushort)drvData.wk_EventIndex;
+                                        ref_Prm.CmdIn[iLogicalIndex].StartEventNo = (ushort)drvData.wk_EventIndex;
                                     }
-                                    in_Prm.CmdIn[iLogicalIndex].EventCount++;
+                                    ref_Prm.CmdIn[iLogicalIndex].EventCount++;
                                 }
                             }
                         }
@@ -881,7 +881,7 @@ namespace MAWorks.Function.Model
         指令変数を更新する
         */
         /******************************************************************************************/
-        private MAWErrorCode Get_MARGST_PROJECT(ref __MARGST_PROJECT in_Prm)
+        private MAWErrorCode Get_MARGST_PROJECT(ref __MARGST_PROJECT ref_Prm)
         {
             MAWErrorCode ret = MAWErrorCode.OK;
             CProjectData prjData = CData.GetInstance().ProjectData;
@@ -894,18 +894,18 @@ namespace MAWorks.Function.Model
                 }
                 else
                 {
-                    in_Prm.FileName = CFunctionManager.GetInstance().ProjectFilePath;
+                    ref_Prm.FileName = CFunctionManager.GetInstance().ProjectFilePath;
                     String[] version = CFunctionManager.GetInstance().ProjectVersion.Split('.');
-                    in_Prm.ProjVer =
+                    ref_Prm.ProjVer =
                         UInt32.Parse(version[0]) << 24 |
                         UInt32.Parse(version[1]) << 16 |
                         UInt32.Parse(version[2]) << 8 |
                         UInt32.Parse(version[3]);
 
-                    in_Prm.CreateDate = UInt32.Parse(prjData.CreateDateTime.ToString("yyyyMMdd"));
-                    in_Prm.CreateTime = UInt32.Parse(prjData.CreateDateTime.ToString("HHmmss"));
-                    in_Prm.UpdateDate = UInt32.Parse(prjData.UpdateDateTime.ToString("yyyyMMdd"));
-                    in_Prm.UpdateTime = UInt32.Parse(prjData.UpdateDateTime.ToString("HHmmss"));
+                    ref_Prm.CreateDate = UInt32.Parse(prjData.CreateDateTime.ToString("yyyyMMdd"));
+                    ref_Prm.CreateTime = UInt32.Parse(prjData.CreateDateTime.ToString("HHmmss"));
+                    ref_Prm.UpdateDate = UInt32.Parse(prjData.UpdateDateTime.ToString("yyyyMMdd"));
+                    ref_Prm.UpdateTime = UInt32.Parse(prjData.UpdateDateTime.ToString("HHmmss"));
                 }
             }
             catch (Exception ex)

@@ -215,10 +215,10 @@ namespace MAWorks.Function.Model {
         /// <param name="in_writer">エクスポート先のストリーム</param>
         /// <param name="in_RowPre">ヘッダー判定用の行</param>
         /// <param name="in_sep">区切り文字</param>
-        /// <param name="in_lineHead">行ヘッダー</param>
-        /// <param name="in_line">出力内容</param>
+        /// <param name="ref_lineHead">行ヘッダー</param>
+        /// <param name="ref_line">出力内容</param>
         /// <returns>内部エラーコード</returns>
-        private MAWErrorCode ExportChartData_Export(StreamWriter in_writer, DataRow in_RowPre, string in_sep, ref string in_lineHead, ref string in_line) {
+        private MAWErrorCode ExportChartData_Export(StreamWriter in_writer, DataRow in_RowPre, string in_sep, ref string ref_lineHead, ref string ref_line) {
             MAWErrorCode e = MAWErrorCode.OK;
 
             string unit, unit1preSec, unitxPreSecX2;
@@ -249,17 +249,17 @@ namespace MAWorks.Function.Model {
                 }
                 in_writer.WriteLine(strHead);
 
-                if (0 >= in_line.Length) {
-                    in_line = in_lineHead + Environment.NewLine;
+                if (0 >= ref_line.Length) {
+                    ref_line = ref_lineHead + Environment.NewLine;
                 }
                 else {
-                    in_line = in_lineHead + in_line;
+                    ref_line = ref_lineHead + ref_line;
                 }
 
-                in_writer.WriteLine(in_line);
+                in_writer.WriteLine(ref_line);
 
-                in_lineHead = "";
-                in_line = "";
+                ref_lineHead = "";
+                ref_line = "";
 
             }
             catch (Exception) {

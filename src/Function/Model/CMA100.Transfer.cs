@@ -18,9 +18,9 @@ namespace MAWorks.Function.Model
         /// <summary>
         /// プロジェクトプロバイダ情報を取得する。
         /// </summary>
-        /// <param name="in_ma">入力</param>
+        /// <param name="ref_ma">入力</param>
         /// <returns>取得status</returns>
-        private MAWErrorCode Verify_GetMAInfo(ref __MARGST_VERIFY in_ma)
+        private MAWErrorCode Verify_GetMAInfo(ref __MARGST_VERIFY ref_ma)
         {
             /* ret */
             MAWErrorCode ret = MAWErrorCode.OK;
@@ -171,46 +171,46 @@ namespace MAWorks.Function.Model
                     /* 受信データ格納 */
                     index = 0;
 
-                    in_ma.OutProg_Pub = (__MARGST_OUTPROG_PUB)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.OutProg_Pub.GetType());
+                    ref_ma.OutProg_Pub = (__MARGST_OUTPROG_PUB)Marshal.PtrToStructure(ans[index].pBuffer, ref_ma.OutProg_Pub.GetType());
                     index++;
 
-                    in_ma.OutAxis_Pubs = (__MARGST_OUTAXIS_PUBs)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.OutAxis_Pubs.GetType());
+                    ref_ma.OutAxis_Pubs = (__MARGST_OUTAXIS_PUBs)Marshal.PtrToStructure(ans[index].pBuffer, ref_ma.OutAxis_Pubs.GetType());
                     index++;
 
-                    in_ma.OutProg = (__MARGST_OUTPROG)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.OutProg.GetType());
+                    ref_ma.OutProg = (__MARGST_OUTPROG)Marshal.PtrToStructure(ans[index].pBuffer, ref_ma.OutProg.GetType());
                     index++;
 
-                    in_ma.SetAxes = (__MARGST_SETAXISs)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.SetAxes.GetType());
-                    in_ma.AxisFuncs.AxisFunc = new UInt16[_Define.SAMPLE_SERVO_MAX];
+                    ref_ma.SetAxes = (__MARGST_SETAXISs)Marshal.PtrToStructure(ans[index].pBuffer, ref_ma.SetAxes.GetType());
+                    ref_ma.AxisFuncs.AxisFunc = new UInt16[_Define.SAMPLE_SERVO_MAX];
                     for (Int32 i = 0; i < _Define.SAMPLE_SERVO_MAX; i++)
                     {
                         index++;
-                        in_ma.AxisFuncs.AxisFunc[i] = (UInt16)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.AxisFuncs.AxisFunc[i].GetType());
+                        ref_ma.AxisFuncs.AxisFunc[i] = (UInt16)Marshal.PtrToStructure(ans[index].pBuffer, ref_ma.AxisFuncs.AxisFunc[i].GetType());
                     }
 
                     index++;
-                    in_ma.TransParam = (__MARGST_TRANSPARAM)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.TransParam.GetType());
+                    ref_ma.TransParam = (__MARGST_TRANSPARAM)Marshal.PtrToStructure(ans[index].pBuffer, ref_ma.TransParam.GetType());
 
                     index++;
-                    in_ma.ConnectParam = (__MARGST_CONNECTPORT)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.ConnectParam.GetType());
+                    ref_ma.ConnectParam = (__MARGST_CONNECTPORT)Marshal.PtrToStructure(ans[index].pBuffer, ref_ma.ConnectParam.GetType());
 
                     index++;
-                    in_ma.LogicalStation = (__MARGST_LOGICALSTATION)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.LogicalStation.GetType());
+                    ref_ma.LogicalStation = (__MARGST_LOGICALSTATION)Marshal.PtrToStructure(ans[index].pBuffer, ref_ma.LogicalStation.GetType());
 
                     index++;
-                    in_ma.OutSignalAssign = (__MARGST_OUTSIGNALASSIGN)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.OutSignalAssign.GetType());
+                    ref_ma.OutSignalAssign = (__MARGST_OUTSIGNALASSIGN)Marshal.PtrToStructure(ans[index].pBuffer, ref_ma.OutSignalAssign.GetType());
 
                     index++;
-                    in_ma.InSignalAssign = (__MARGST_INSIGNALASSIGN)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.InSignalAssign.GetType());
+                    ref_ma.InSignalAssign = (__MARGST_INSIGNALASSIGN)Marshal.PtrToStructure(ans[index].pBuffer, ref_ma.InSignalAssign.GetType());
 
                     index++;
-                    in_ma.EventAxDatas = (__MARGST_EVENTAXDATAs)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.EventAxDatas.GetType());
+                    ref_ma.EventAxDatas = (__MARGST_EVENTAXDATAs)Marshal.PtrToStructure(ans[index].pBuffer, ref_ma.EventAxDatas.GetType());
 
                     index++;
-                    in_ma.EventOutDatas = (__MARGST_EVENTOUTDATAs)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.EventOutDatas.GetType());
+                    ref_ma.EventOutDatas = (__MARGST_EVENTOUTDATAs)Marshal.PtrToStructure(ans[index].pBuffer, ref_ma.EventOutDatas.GetType());
 
                     index++;
-                    in_ma.EventInDatas = (__MARGST_EVENTINDATAs)Marshal.PtrToStructure(ans[index].pBuffer, in_ma.EventInDatas.GetType());
+                    ref_ma.EventInDatas = (__MARGST_EVENTINDATAs)Marshal.PtrToStructure(ans[index].pBuffer, ref_ma.EventInDatas.GetType());
 
                     index++;
                 }
@@ -461,9 +461,9 @@ namespace MAWorks.Function.Model
         /// <summary>
         /// プロジェクトプロバイダ情報を取得する。
         /// </summary>
-        /// <param name="in_pj">入力</param>
+        /// <param name="ref_pj">入力</param>
         /// <returns>取得status</returns>
-        private MAWErrorCode Transfer_GetProjectInfo(ref __MARGST_TRANSFER in_pj)
+        private MAWErrorCode Transfer_GetProjectInfo(ref __MARGST_TRANSFER ref_pj)
         {
             /* ret */
             MAWErrorCode ret = MAWErrorCode.OK;
@@ -474,52 +474,52 @@ namespace MAWorks.Function.Model
                 ret = SetLogicalIndexToProjectWork();
                 if (ret == MAWErrorCode.OK)
                 {
-                    ret = Get_MARGST_OUTPROG_PUB(ref in_pj.OutProg_Pub);
+                    ret = Get_MARGST_OUTPROG_PUB(ref ref_pj.OutProg_Pub);
                     if (ret == MAWErrorCode.OK)
                     {
-                        ret = Get_MARGST_OUTAXIS_PUBs(ref in_pj.OutAxis_Pubs);
+                        ret = Get_MARGST_OUTAXIS_PUBs(ref ref_pj.OutAxis_Pubs);
                         if (ret == MAWErrorCode.OK)
                         {
-                            ret = Get_MARGST_OUTPROG(ref in_pj.OutProg);
+                            ret = Get_MARGST_OUTPROG(ref ref_pj.OutProg);
                             if (ret == MAWErrorCode.OK)
                             {
-                                ret = Get_MARGST_SETAXISs(ref in_pj.SetAxes);
+                                ret = Get_MARGST_SETAXISs(ref ref_pj.SetAxes);
                                 if (ret == MAWErrorCode.OK)
                                 {
-                                    ret = Get_MARGST_OUTAXISs(ref in_pj.AxisFuncs);
+                                    ret = Get_MARGST_OUTAXISs(ref ref_pj.AxisFuncs);
                                     if (ret == MAWErrorCode.OK)
                                     {
-                                        ret = Get_MARGST_CMDOUTs(ref in_pj.CmdOuts);
+                                        ret = Get_MARGST_CMDOUTs(ref ref_pj.CmdOuts);
                                         if (ret == MAWErrorCode.OK)
                                         {
-                                            ret = Get_MARGST_CMDINs(ref in_pj.CmdIns);
+                                            ret = Get_MARGST_CMDINs(ref ref_pj.CmdIns);
                                             if (ret == MAWErrorCode.OK)
                                             {
-                                                ret = Get_MARGST_TRANSPARAM(ref in_pj.TransParam);
+                                                ret = Get_MARGST_TRANSPARAM(ref ref_pj.TransParam);
                                                 if (ret == MAWErrorCode.OK)
                                                 {
-                                                    ret = Get_MARGST_CONNECTPORT(ref in_pj.ConnectParam);
+                                                    ret = Get_MARGST_CONNECTPORT(ref ref_pj.ConnectParam);
                                                     if (ret == MAWErrorCode.OK)
                                                     {
-                                                        ret = Get_MARGST_LOGICALSTATION(ref in_pj.LogicalStation);
+                                                        ret = Get_MARGST_LOGICALSTATION(ref ref_pj.LogicalStation);
                                                         if (ret == MAWErrorCode.OK)
                                                         {
-                                                            ret = Get_MARGST_OUTSIGNALASSIGN(ref in_pj.OutSignalAssign);
+                                                            ret = Get_MARGST_OUTSIGNALASSIGN(ref ref_pj.OutSignalAssign);
                                                             if (ret == MAWErrorCode.OK)
                                                             {
-                                                                ret = Get_MARGST_INSIGNALASSIGN(ref in_pj.InSignalAssign);
+                                                                ret = Get_MARGST_INSIGNALASSIGN(ref ref_pj.InSignalAssign);
                                                                 if (ret == MAWErrorCode.OK)
                                                                 {
-                                                                    ret = Get_MARGST_PROJECT(ref in_pj.Project);
+                                                                    ret = Get_MARGST_PROJECT(ref ref_pj.Project);
                                                                     if (ret == MAWErrorCode.OK)
                                                                     {
-                                                                        ret = Get_MARGST_EVENTAXDATAs(ref in_pj.EventAxDatas);
+                                                                        ret = Get_MARGST_EVENTAXDATAs(ref ref_pj.EventAxDatas);
                                                                         if (ret == MAWErrorCode.OK)
                                                                         {
-                                                                            ret = Get_MARGST_EVENTOUTDATAs(ref in_pj.EventOutDatas);
+                                                                            ret = Get_MARGST_EVENTOUTDATAs(ref ref_pj.EventOutDatas);
                                                                             if (ret == MAWErrorCode.OK)
                                                                             {
-                                                                                ret = Get_MARGST_EVENTINDATAs(ref in_pj.EventInDatas);
+                                                                                ret = Get_MARGST_EVENTINDATAs(ref ref_pj.EventInDatas);
                                                                             }
                                                                         }
                                                                     }
@@ -712,7 +712,7 @@ namespace MAWorks.Function.Model
             return ret;
         }
 
-        private MAWErrorCode Get_MARGST_OUTPROG_PUB(ref __MARGST_OUTPROG_PUB in_Prm)
+        private MAWErrorCode Get_MARGST_OUTPROG_PUB(ref __MARGST_OUTPROG_PUB ref_Prm)
         {
             MAWErrorCode ret = MAWErrorCode.OK;
 
@@ -726,11 +726,11 @@ namespace MAWorks.Function.Model
                 else
                 {
                     //ループ回数
-                    in_Prm.ChartLoop = projectData.ChartDef.ChartRepeatCount;
-                    foreach (Decimal ylim in projectData.ChartDef.HoldTimes)
+                    ref_Prm.ChartLoop = projectData.ChartDef.ChartRepeatCount;
+                    foreach (Decimal holdTime in projectData.ChartDef.HoldTimes)
                     {
                         //Hold線
-                        in_Prm.HoldLine = (UInt32)(ylim * ((Decimal)Math.Pow(10, 2)));
+                        ref_Prm.HoldLine = (UInt32)(holdTime * ((Decimal)Math.Pow(10, 2)));
                         break;
                     }
                 }

@@ -803,7 +803,7 @@ namespace MAWorks.Function.Model
 
         }
 
-        private MAWErrorCode Verify_GetProjectInfo(ref __MARGST_VERIFY in_pj)
+        private MAWErrorCode Verify_GetProjectInfo(ref __MARGST_VERIFY ref_pj)
         {
             MAWErrorCode errorCode = MAWErrorCode.OK;
 
@@ -815,82 +815,82 @@ namespace MAWorks.Function.Model
                     return errorCode;
                 }
 
-                errorCode = Get_MARGST_OUTPROG_PUB(ref in_pj.OutProg_Pub);
+                errorCode = Get_MARGST_OUTPROG_PUB(ref ref_pj.OutProg_Pub);
                 if (errorCode != MAWErrorCode.OK)
                 {
                     return errorCode;
                 }
 
-                errorCode = Get_MARGST_OUTAXIS_PUBs(ref in_pj.OutAxis_Pubs);
+                errorCode = Get_MARGST_OUTAXIS_PUBs(ref ref_pj.OutAxis_Pubs);
                 if (errorCode != MAWErrorCode.OK)
                 {
                     return errorCode;
                 }
 
-                errorCode = Get_MARGST_OUTPROG(ref in_pj.OutProg);
+                errorCode = Get_MARGST_OUTPROG(ref ref_pj.OutProg);
                 if (errorCode != MAWErrorCode.OK)
                 {
                     return errorCode;
                 }
 
-                errorCode = Get_MARGST_SETAXISs(ref in_pj.SetAxes);
+                errorCode = Get_MARGST_SETAXISs(ref ref_pj.SetAxes);
                 if (errorCode != MAWErrorCode.OK)
                 {
                     return errorCode;
                 }
 
-                errorCode = Get_MARGST_OUTAXISs(ref in_pj.AxisFuncs);
+                errorCode = Get_MARGST_OUTAXISs(ref ref_pj.AxisFuncs);
                 if (errorCode != MAWErrorCode.OK)
                 {
                     return errorCode;
                 }
 
-                errorCode = Get_MARGST_TRANSPARAM(ref in_pj.TransParam);
+                errorCode = Get_MARGST_TRANSPARAM(ref ref_pj.TransParam);
                 if (errorCode != MAWErrorCode.OK)
                 {
                     return errorCode;
                 }
 
-                errorCode = Get_MARGST_CONNECTPORT(ref in_pj.ConnectParam);
+                errorCode = Get_MARGST_CONNECTPORT(ref ref_pj.ConnectParam);
                 if (errorCode != MAWErrorCode.OK)
                 {
                     return errorCode;
                 }
 
-                errorCode = Get_MARGST_LOGICALSTATION(ref in_pj.LogicalStation);
-                if (errorCode != MAWErrorCode.OK)
-                {
-                    return errorCode;
-                }
-
-
-                errorCode = Get_MARGST_OUTSIGNALASSIGN(ref in_pj.OutSignalAssign);
+                errorCode = Get_MARGST_LOGICALSTATION(ref ref_pj.LogicalStation);
                 if (errorCode != MAWErrorCode.OK)
                 {
                     return errorCode;
                 }
 
 
-                errorCode = Get_MARGST_INSIGNALASSIGN(ref in_pj.InSignalAssign);
+                errorCode = Get_MARGST_OUTSIGNALASSIGN(ref ref_pj.OutSignalAssign);
                 if (errorCode != MAWErrorCode.OK)
                 {
                     return errorCode;
                 }
 
 
-                errorCode = Get_MARGST_EVENTAXDATAs(ref in_pj.EventAxDatas);
+                errorCode = Get_MARGST_INSIGNALASSIGN(ref ref_pj.InSignalAssign);
                 if (errorCode != MAWErrorCode.OK)
                 {
                     return errorCode;
                 }
 
-                errorCode = Get_MARGST_EVENTOUTDATAs(ref in_pj.EventOutDatas);
+
+                errorCode = Get_MARGST_EVENTAXDATAs(ref ref_pj.EventAxDatas);
                 if (errorCode != MAWErrorCode.OK)
                 {
                     return errorCode;
                 }
 
-                errorCode = Get_MARGST_EVENTINDATAs(ref in_pj.EventInDatas);
+                errorCode = Get_MARGST_EVENTOUTDATAs(ref ref_pj.EventOutDatas);
+                if (errorCode != MAWErrorCode.OK)
+                {
+                    return errorCode;
+                }
+
+                errorCode = Get_MARGST_EVENTINDATAs(ref ref_pj.EventInDatas);
                 if (errorCode != MAWErrorCode.OK)
                 {
                     return errorCode;
