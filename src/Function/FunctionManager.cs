@@ -2113,55 +2113,55 @@ namespace MAWorks.Function
 
                             new XElement( CONST_APK.WINCONFIG,
                               new XElement( CONST_APK.MAINWIN,
-                                new XElement( CONST_APK.HEIGHT, ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.MainWindowConfig.Height ) ),
-                                new XElement( CONST_APK.WIDTH, ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.MainWindowConfig.Width ) ),
+                                new XElement( CONST_APK.HEIGHT, CData.GetInstance( ).Setting.WindowConfig.MainWindowConfig.Height ),
+                                new XElement( CONST_APK.WIDTH, CData.GetInstance( ).Setting.WindowConfig.MainWindowConfig.Width ),
                                 new XElement( CONST_APK.STATUS, ( Int32 ) ( CData.GetInstance( ).Setting.WindowConfig.MainWindowConfig.Status ) ),
                                 new XElement( CONST_APK.RIBBONMIN, ( CData.GetInstance( ).Setting.WindowConfig.MainWindowConfig.RibbonMinimize ) )
                                           ),
                               new XElement( CONST_APK.INFOAREA,
-                                new XElement( CONST_APK.HEIGHT, ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.InfoAreaConfig.Height ) ),
+                                new XElement( CONST_APK.HEIGHT, CData.GetInstance( ).Setting.WindowConfig.InfoAreaConfig.Height ),
                                 new XElement( CONST_APK.INCOLNUM, ( Int32 ) ( CData.GetInstance( ).Setting.WindowConfig.InfoAreaConfig.InputStatusColumnNum ) ),
                                 new XElement( CONST_APK.OTCOLNUM, ( Int32 ) ( CData.GetInstance( ).Setting.WindowConfig.InfoAreaConfig.OutputStatusColumnNum ) )
                                          ),
                               new XElement( CONST_APK.CFGDLG,
-                                new XElement( CONST_APK.HEIGHT, ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.ConfigDlgConfig.Height ) ),
-                                new XElement( CONST_APK.WIDTH, ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.ConfigDlgConfig.Width ) ),
-                                new XElement( CONST_APK.SEPPOS, ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.ConfigDlgConfig.SeparatePos ) )
+                                new XElement( CONST_APK.HEIGHT, CData.GetInstance( ).Setting.WindowConfig.ConfigDlgConfig.Height ),
+                                new XElement( CONST_APK.WIDTH, CData.GetInstance( ).Setting.WindowConfig.ConfigDlgConfig.Width ),
+                                new XElement( CONST_APK.SEPPOS, CData.GetInstance( ).Setting.WindowConfig.ConfigDlgConfig.SeparatePos )
                                           ),
                               new XElement( CONST_APK.SRVDLG,
-                                new XElement( CONST_APK.HEIGHT, ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.ServoUnitDefDlgConfig.Height ) ),
-                                new XElement( CONST_APK.WIDTH, ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.ServoUnitDefDlgConfig.Width ) ),
-                                new XElement( CONST_APK.SEPPOS, ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.ServoUnitDefDlgConfig.SeparatePos ) )
+                                new XElement( CONST_APK.HEIGHT, CData.GetInstance( ).Setting.WindowConfig.ServoUnitDefDlgConfig.Height ),
+                                new XElement( CONST_APK.WIDTH, CData.GetInstance( ).Setting.WindowConfig.ServoUnitDefDlgConfig.Width ),
+                                new XElement( CONST_APK.SEPPOS, CData.GetInstance( ).Setting.WindowConfig.ServoUnitDefDlgConfig.SeparatePos )
                                           ),
                               new XElement( CONST_APK.INPDLG,
                                 new XElement( CONST_APK.HEIGHT,
-                                              ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.InputUnitDefDlgConfig.Height ) ),
+                                              CData.GetInstance( ).Setting.WindowConfig.InputUnitDefDlgConfig.Height ),
                                 new XElement( CONST_APK.WIDTH,
-                                              ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.InputUnitDefDlgConfig.Width ) ),
+                                              CData.GetInstance( ).Setting.WindowConfig.InputUnitDefDlgConfig.Width ),
                                 new XElement( CONST_APK.SEPPOS,
-                                              ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.InputUnitDefDlgConfig.SeparatePos ) )
+                                              CData.GetInstance( ).Setting.WindowConfig.InputUnitDefDlgConfig.SeparatePos )
                                           ),
                               new XElement( CONST_APK.OUTDLG,
-                                new XElement( CONST_APK.HEIGHT, ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.OutputUnitDefDlgConfig.Height ) ),
-                                new XElement( CONST_APK.WIDTH, ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.OutputUnitDefDlgConfig.Width ) ),
+                                new XElement( CONST_APK.HEIGHT, CData.GetInstance( ).Setting.WindowConfig.OutputUnitDefDlgConfig.Height ),
+                                new XElement( CONST_APK.WIDTH, CData.GetInstance( ).Setting.WindowConfig.OutputUnitDefDlgConfig.Width ),
                                 new XElement( CONST_APK.SEPPOS,
-                                              ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.OutputUnitDefDlgConfig.SeparatePos ) )
+                                              CData.GetInstance( ).Setting.WindowConfig.OutputUnitDefDlgConfig.SeparatePos )
                                           ),
                               new XElement( CONST_APK.CNNDLG,
                                 new XElement( CONST_APK.HEIGHT,
-                                              ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.CommunicationSettingDlgCongig.Height ) ),
+                                              CData.GetInstance( ).Setting.WindowConfig.CommunicationSettingDlgCongig.Height ),
                                 new XElement( CONST_APK.WIDTH,
-                                              ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.CommunicationSettingDlgCongig.Width ) ),
+                                              CData.GetInstance( ).Setting.WindowConfig.CommunicationSettingDlgCongig.Width ),
                                 new XElement( CONST_APK.SEPPOS,
-                                              ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.CommunicationSettingDlgCongig.SeparatePos ) )
+                                              CData.GetInstance( ).Setting.WindowConfig.CommunicationSettingDlgCongig.SeparatePos )
                                           ),
                               new XElement( CONST_APK.PLCDLG,
                                 new XElement( CONST_APK.HEIGHT,
-                                              ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.PLCCommunicationSettingDlgCongig.Height ) ),
+                                              CData.GetInstance( ).Setting.WindowConfig.PLCCommunicationSettingDlgCongig.Height ),
                                 new XElement( CONST_APK.WIDTH,
-                                              ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.PLCCommunicationSettingDlgCongig.Width ) ),
+                                              CData.GetInstance( ).Setting.WindowConfig.PLCCommunicationSettingDlgCongig.Width ),
                                 new XElement( CONST_APK.SEPPOS,
-                                              ( Double ) ( CData.GetInstance( ).Setting.WindowConfig.PLCCommunicationSettingDlgCongig.SeparatePos ) )
+                                              CData.GetInstance( ).Setting.WindowConfig.PLCCommunicationSettingDlgCongig.SeparatePos )
                                           )
                                       )
                                      )

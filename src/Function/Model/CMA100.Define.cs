@@ -88,7 +88,7 @@ namespace MAWorks.Function.Model
             public const Int32 MOTOR_TYPE_ROTARY = 0;        // ロータリ
             public const Int32 MOTOR_TYPE_LINEAR = 1;        // リニア
 
-            public const Int32 UNDEF_DIAG_STATUS = (Int32)ushort.MaxValue;  // 診断ステータスデフォルト値
+            public const Int32 UNDEF_DIAG_STATUS = ushort.MaxValue;  // 診断ステータスデフォルト値
         }
 
         // 列挙型

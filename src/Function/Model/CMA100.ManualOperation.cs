@@ -209,11 +209,11 @@ namespace MAWorks.Function.Model
                     ushort Ov;
                     if ("SIGSVI_PMOVn" == in_Id)
                     {
-                        Ov = (ushort)1 << 1;
+                        Ov = 1 << 1;
                     }
                     else if ("SIGSVI_NMOVn" == in_Id)
                     {
-                        Ov = (ushort)1 << 2;
+                        Ov = 1 << 2;
                     }
                     else
                     {
@@ -623,8 +623,8 @@ namespace MAWorks.Function.Model
             CProjectData prjData = CData.GetInstance().ProjectData;
 
             int numParam = 6;
-            MAP_RegWblk[] regPrm = new MAP_RegWblk[(int)numParam];
-            MAP_RegWans[] regRes = new MAP_RegWans[(int)numParam];
+            MAP_RegWblk[] regPrm = new MAP_RegWblk[numParam];
+            MAP_RegWans[] regRes = new MAP_RegWans[numParam];
             MAP_RegWreq regReq = new MAP_RegWreq();
 
             try
@@ -694,8 +694,7 @@ namespace MAWorks.Function.Model
                 regPrm[i].pBuffer = Marshal.AllocCoTaskMem(4);
                 Marshal.StructureToPtr(dat2, regPrm[i].pBuffer, false);
 
-                int par3 = (int)(in_Dist * (decimal)Math.Pow(10, 3));
-                int dat3 = (int)par3;
+                int dat3 = (int)(in_Dist * (decimal)Math.Pow(10, 3));
                 i++;
                 regPrm[i].Reg = CRegisterDefine.REGTYPE_M;
                 regPrm[i].Type = CRegisterDefine.DATATYPE_LONG;

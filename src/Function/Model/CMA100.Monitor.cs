@@ -141,7 +141,7 @@ namespace MAWorks.Function.Model
                     pbuf = regblkwr[0].pBuffer;
                     for (int i = 0; i < stData.Length; ++i)
                     {
-                        Marshal.StructureToPtr((UInt16)stData[i], pbuf, false);		// 構造体→ポインタ
+                        Marshal.StructureToPtr(stData[i], pbuf, false);		// 構造体→ポインタ
                         pbuf += Marshal.SizeOf(stData[i]);
                     }
 

@@ -60,7 +60,7 @@ namespace MAWorks.Function.Model
                     uint iCount = 0;
                     if (CData.GetInstance().ProjectData.ChartDef.ChartRepeatType == ChartRepeatTypes.Count)
                     {
-                        iCount = (uint)CData.GetInstance().ProjectData.ChartDef.ChartRepeatCount;
+                        iCount = CData.GetInstance().ProjectData.ChartDef.ChartRepeatCount;
                     }
                     xelem = new XElement("ChartRepeatCount", iCount);
                     xChartSetting.Add(xelem);

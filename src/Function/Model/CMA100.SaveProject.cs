@@ -112,7 +112,7 @@ namespace MAWorks.Function.Model
                 else
                 {
                     // Save for Export setting
-                    doc.Save((Stream)out_Project);
+                    doc.Save(out_Project);
                 }
             }
             catch (Exception ex)

@@ -520,7 +520,7 @@ namespace MAWorks.Function.Model
                                 if (tbRd != null && tbRd.Rows.Count > 0)
                                 {
                                     uint w_val = (uint)tbRd.Rows[0]["Value"];
-                                    lMaxMotorSpeed = (decimal)w_val;
+                                    lMaxMotorSpeed = w_val;
                                 }
 
                                 switch (servoUnitDef.MotorType)

@@ -747,18 +747,18 @@ namespace MAWorks.Function.Model
 
 
                 //プロジェクト_保持線、MA保持時間、サーボ_0値として取り扱う
-                outDatas.OutProg_Pub.HoldLine = (uint)0;
-                inDatas.OutProg_Pub.HoldLine = (uint)0;
+                outDatas.OutProg_Pub.HoldLine = 0;
+                inDatas.OutProg_Pub.HoldLine = 0;
 
 
                 //プロジェクト_原点復帰値、MA保持時間、サーボ_0値として取り扱う
                 for (int i = 0; i < outDatas.OutAxis_Pubs.OutAxis_Pub.Length; i++)
                 {
-                    outDatas.OutAxis_Pubs.OutAxis_Pub[i].RefPos = (int)0;
+                    outDatas.OutAxis_Pubs.OutAxis_Pub[i].RefPos = 0;
                 }
                 for (int i = 0; i < inDatas.OutAxis_Pubs.OutAxis_Pub.Length; i++)
                 {
-                    inDatas.OutAxis_Pubs.OutAxis_Pub[i].RefPos = (int)0;
+                    inDatas.OutAxis_Pubs.OutAxis_Pub[i].RefPos = 0;
                 }
 
                 int tSize = Marshal.SizeOf(outDatas);

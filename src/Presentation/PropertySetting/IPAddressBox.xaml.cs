@@ -248,7 +248,7 @@ namespace MAWorks.Presentation.PropertySetting
                         var objReverseSubnetMaskBytes = objSubnetMaskBytes.Reverse().ToArray();
                         uint iSubnetMask = BitConverter.ToUInt32(objReverseSubnetMaskBytes, 0);
 
-                        uint iGatewayMask = (uint)(~iSubnetMask);
+                        uint iGatewayMask = ~iSubnetMask;
 
                         var objIPAddressBytes = this.IPAddress.GetAddressBytes();
                         var objReverseIPAddressBytes = objIPAddressBytes.Reverse().ToArray();

@@ -217,7 +217,7 @@ namespace MAWorks.Presentation.PropertySetting
 					int nSrcUnitNo = CData.GetInstance().ProjectData.ChartDef.GetDirectIOLinkSrcUnitNo(PropertyData.UnitNo);
 					if (nSrcUnitNo != -1)
 					{
-						CUnitDefBase SrcUnitDef = CData.GetInstance().ProjectData.ChartDef.GetUnitDef(UnitTypes.InputUnit, nSrcUnitNo) as CUnitDefBase;
+						CUnitDefBase SrcUnitDef = CData.GetInstance().ProjectData.ChartDef.GetUnitDef(UnitTypes.InputUnit, nSrcUnitNo);
 						if (SrcUnitDef != null)
 						{
 							DirectLinkSrcUnitName = SrcUnitDef.UnitName;
@@ -228,7 +228,7 @@ namespace MAWorks.Presentation.PropertySetting
 				// 出力ユニットの信号があるか？
 				foreach (CChartPageData page in PropertyData.ChartPageList)
 				{
-					if (page.DriveList.Count > (int)0)
+					if (page.DriveList.Count > 0)
 					{
 						IsExistSignal = true;
 						break;

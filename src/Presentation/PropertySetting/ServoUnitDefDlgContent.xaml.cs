@@ -205,7 +205,7 @@ namespace MAWorks.Presentation.PropertySetting
                     csTrxtBlock = new TextBlock();
                     csTrxtBlock.Text = string.Format("{0}", i);
                     csTrxtBlock.Tag = i;
-                    uiComboBox_Station.Items.Add((TextBlock)csTrxtBlock);
+                    uiComboBox_Station.Items.Add(csTrxtBlock);
                 }
             }
             catch (Exception ex)

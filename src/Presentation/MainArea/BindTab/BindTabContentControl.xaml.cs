@@ -720,7 +720,7 @@ namespace MAWorks.Presentation.MainArea.BindTab
             string strDeviceDispName = "";
             try
             {
-                strDeviceDispName = string.Format((string)in_strDeviceName, in_nStationNo);
+                strDeviceDispName = string.Format(in_strDeviceName, in_nStationNo);
             }
             catch (Exception ex)
             {
@@ -740,7 +740,7 @@ namespace MAWorks.Presentation.MainArea.BindTab
             string strDeviceDispName = "";
             try
             {
-                strDeviceDispName = string.Format((string)in_strDeviceName, in_nStationNo);
+                strDeviceDispName = string.Format(in_strDeviceName, in_nStationNo);
             }
             catch (Exception ex)
             {
